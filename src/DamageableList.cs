@@ -1,0 +1,6 @@
+/// <summary>
+/// Scene-wide registry of enabled Damageables.
+/// </summary>
+public class DamageableList : SceneComponentList<DamageableList, Damageable>
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Scene-wide registry that Switch instances join in OnEnable and leave in OnDisable.
+/// </summary>
+public class SwitchList : SceneComponentList<SwitchList, Switch>
+{
+}
