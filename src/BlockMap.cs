@@ -56,3 +56,7 @@ public class BlockMap : MonoBehaviour {
         return GetAll().Find(m => m.type == t);
     }
 }
+
+public enum BlockMapType {
+    Entrance,
+}

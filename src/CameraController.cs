@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Core.Coroutine;
 using Drawing;
 using MoreMountains.Feedbacks;
 using Unity.Mathematics;
@@ -88,7 +87,7 @@ public class CameraController : MonoBehaviourSingleton<CameraController>
     public Vector3 worldhalfBCenter => new Vector3(worldhalfOffsetX, 0f, zAlignOffset);
     private Vector3 _cameraTargetA;
     private Vector3 _cameraTargetB;
-    public enum ControlMode { Step, Orbit }
+    public enum ControlMode { Step, Orbit, Normal = Step }
     public ControlMode controlMode { get; private set; } = ControlMode.Orbit;
 
     private static readonly Vector2 MouseOrbitSensitivityWindowsMidOld = SaveDataV0.MouseSensitivityMid;

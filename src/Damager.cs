@@ -58,7 +58,7 @@ public class Damager : MonoBehaviour
 
     void Start()
     { 
-        if (Player.TryGet(out Player player, includeDisabled: false))
+        if (Player.TryGet(out Player player, false))
         {
             _shooterIsPlayer = player.gameObject == shooter;
         }
@@ -109,7 +109,7 @@ public class Damager : MonoBehaviour
 
     private void CheckPlayerHit()
     {
-        if (!Player.TryGet(out Player player, includeDisabled: false))
+        if (!Player.TryGet(out Player player, false))
         {
             return;
         }

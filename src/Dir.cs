@@ -30,7 +30,7 @@ public static class Dir
     /// <summary>
     /// True only if every bit in flagOrFlags is set; passing None always returns true.
     /// </summary>
-    public static bool AllFlagsEnabled(Flag bitmask, Flag flagOrFlags) => (bitmask & flagOrFlags) == flagOrFlags;
+    public static bool AllFlagsEnabled(this Flag bitmask, Flag flagOrFlags) => (bitmask & flagOrFlags) == flagOrFlags;
 
     public static bool AnyFlagEnabled(Flag bitmask, Flag flagOrFlags) => (bitmask & flagOrFlags) != Flag.None;
 

@@ -43,3 +43,10 @@ public class Key : MonoBehaviour {
     Destroy(gameObject);
   }
 }
+
+public enum KeyColor {
+  Yellow,
+  Red,
+  Green,
+  Blue,
+}

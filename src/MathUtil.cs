@@ -12,12 +12,13 @@ public static class MathUtil {
     public const float Pi_1_2 = 1.5707963267949f;
     public const float Pi_3_2 = 4.71238898038469f;
     public const float Pi_2 = 6.28318530717959f;
+    public const float TwoPi = Pi_2;
 
     /// <summary>
     /// The range is centered on pivot and closed at both ends, so pivot 10 with range 4 accepts
     /// values from 8 through 12.
     /// </summary>
-    public static bool WithinRangeOf(float v, float pivot, float range) {
+    public static bool WithinRangeOf(this float v, float pivot, float range) {
         float half_range = 0.5f * range;
         return (pivot - half_range <= v && v <= pivot + half_range);
     }
@@ -97,7 +98,7 @@ public static class MathUtil {
         return new Vector3((ndc.x + 1) / 2, (ndc.y + 1) / 2, ndc.z);
     }
 
-    public static bool SameSign(float a, float b) {
+    public static bool SameSign(this float a, float b) {
         return Mathf.Sign(a) == Mathf.Sign(b);
     }
 
@@ -152,7 +153,7 @@ public static class MathUtil {
     /// <summary>
     /// Signed shortest difference a - b in [-180, 180); for example DiffDeg(170, -170) gives -20.
     /// </summary>
-    public static float DiffDeg(float a, float b) {
+    public static float DiffDeg(this float a, float b) {
         a = NormalizeDeg(a);
         b = NormalizeDeg(b);
         float diff = a - b;
@@ -160,7 +161,7 @@ public static class MathUtil {
     }
 
     // move angles into the range [-180, 180)
-    public static float NormalizeDeg(float deg) {
+    public static float NormalizeDeg(this float deg) {
         deg %= 360;
         if (deg < -180) {
             deg += 360;
@@ -330,7 +331,7 @@ public static class MathUtil {
     /// Returns a value in [0, mod) for negative v as well, for example WrapInt(-1, 5) is 4. mod
     /// must be positive and nonzero.
     /// </summary>
-    public static int WrapInt(int v, int mod) {
+    public static int WrapInt(this int v, int mod) {
         int zm = v % mod; // [-(mod-1), 0, mod-1]
         return (zm < 0) ? (mod + zm) : (zm);
     }

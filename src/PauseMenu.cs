@@ -55,7 +55,7 @@ public class PauseMenu : MonoBehaviour
     protected void OnEnable()
     {
         GameUI.Get().GetScreenBlur().Blur();
-        GameplayHUD.Get().HideUI(staminaAndUpgrade: true);
+        GameplayHUD.Get().HideUI(true);
         _gm.input.Subscribe(this);
     }
 

@@ -30,3 +30,9 @@ public class PickupIndicator : MonoBehaviour
         pickupFeedback.PlayFeedbacks();
     }
 }
+
+public enum PickupUIType
+{
+    Shard,
+    Key,
+}

@@ -858,7 +858,7 @@ public class Player : MonoBehaviourSingleton<Player>
 			var playerNewPos = new Vector3(playerTop.x, transform.position.y, playerTop.y);
 			
 			// We snap to preserve our height relative to the ramp.
-			_motionState.SnapToPos(playerNewPos, tdb, preserveHeight: false, preserveWorld: true);
+			_motionState.SnapToPos(playerNewPos, tdb, snapToRamp: false, disableFalling: true);
 			SyncMotionState();
 			
 			// set pushee pos
@@ -875,7 +875,7 @@ public class Player : MonoBehaviourSingleton<Player>
 		MonoBehaviourSingleton<PushableHelper>.Get().DisableBlockers();
 		
 		// We snap to discard our height relative to the ramp
-		_motionState.SnapToPos(transform.position, tdb, preserveHeight: false, preserveWorld: false);
+		_motionState.SnapToPos(transform.position, tdb, snapToRamp: false, disableFalling: false);
 		
 		// let pushee know about finished push
 		_pushee.FinishPush();
@@ -1049,7 +1049,7 @@ public class Player : MonoBehaviourSingleton<Player>
 		var p = transform.position;
 		// Safety is tested at the cell of the player's feet, not the collider's center.
 		p.y = GetComponent<Collider>().bounds.min.y;
-		return Util.IsTeleportSafeGrid(p.ToCell3());
+		return Util.IsTeleportSafeGrid(p.ToCell3(), interactablesOk: false, telefollow: true, isRamp: false);
 	}
 
 	public void PickupKey(KeyColor color)

@@ -15,24 +15,24 @@ public static class PlayerSessionTest
 
         /// Basic series of level start/end pairs for multiple levels, plus one start that intentionally does not end
         testSession.StartLevel("level-a", 0);
-        testSession.RecordLevelCompletion("level-a", 0, 9, newShards: new List<string>(), logEntriesRead: new List<string>(), shotsTaken: 4, shotsHit: 3, teleports: 5, blockPushes: 2, hits: 1);
+        testSession.RecordLevelCompletion("level-a", 0, 9, newShardsCollected: new List<string>(), newLogsReadByHandle: new List<string>(), shots: 4, shotsHit: 3, teleports: 5, blockPushes: 2, hits: 1);
 
         // This start is never ended, yet it still counts toward totalStarts, moves lastStart and
         // appends to recentlyPlayed.
         testSession.StartLevel("level-a", 10);
 
         testSession.StartLevel("level-a", 20);
-        testSession.RecordLevelDied("level-a", 20, 21, new List<string>(), shotsTaken: 6, shotsHit: 5, teleports: 4, blockPushes: 3, hits: 2);
+        testSession.RecordLevelDied("level-a", 20, 21, new List<string>(), shots: 6, shotsHit: 5, teleports: 4, blockPushes: 3, hits: 2);
 
         testSession.StartLevel("level-a", 30);
-        testSession.RecordLevelRestarted("level-a", 30, 32, new List<string>(), shotsTaken: 7, shotsHit: 6, teleports: 5, blockPushes: 4, hits: 3);
+        testSession.RecordLevelRestarted("level-a", 30, 32, new List<string>(), shots: 7, shotsHit: 6, teleports: 5, blockPushes: 4, hits: 3);
         testSession.StartLevel("level-a", 40);
-        testSession.RecordLevelRestarted("level-a", 40, 43, new List<string>(), shotsTaken: 8, shotsHit: 7, teleports: 6, blockPushes: 5, hits: 4);
+        testSession.RecordLevelRestarted("level-a", 40, 43, new List<string>(), shots: 8, shotsHit: 7, teleports: 6, blockPushes: 5, hits: 4);
 
         testSession.StartLevel("level-b", 50);
-        testSession.RecordLevelDied("level-b", 50, 54, new List<string>(), shotsTaken: 9, shotsHit: 8, teleports: 7, blockPushes: 6, hits: 5);
+        testSession.RecordLevelDied("level-b", 50, 54, new List<string>(), shots: 9, shotsHit: 8, teleports: 7, blockPushes: 6, hits: 5);
         testSession.StartLevel("level-b", 60);
-        testSession.RecordLevelDied("level-b", 60, 65, new List<string>(), shotsTaken: 10, shotsHit: 9, teleports: 8, blockPushes: 7, hits: 6);
+        testSession.RecordLevelDied("level-b", 60, 65, new List<string>(), shots: 10, shotsHit: 9, teleports: 8, blockPushes: 7, hits: 6);
         
         // Derived level-a totals: playtime 9 + 1 + 2 + 3 = 15, teleports 5 + 4 + 5 + 6 + 6 = 26
         // minus nothing; min/max and completion fields come only from the single completion, so
@@ -101,11 +101,11 @@ public static class PlayerSessionTest
         var testSession = new PlayerSession();
         
         testSession.StartLevel("level-a", 10);
-        testSession.RecordLevelCompletion("level-a", 10, 19, newShards: new List<string> { "a", "c" }, logEntriesRead: new List<string> { "logA", "logC" }, shotsTaken: 10, shotsHit: 2, teleports: 20, blockPushes: 3, hits: 1);
+        testSession.RecordLevelCompletion("level-a", 10, 19, newShardsCollected: new List<string> { "a", "c" }, newLogsReadByHandle: new List<string> { "logA", "logC" }, shots: 10, shotsHit: 2, teleports: 20, blockPushes: 3, hits: 1);
         testSession.StartLevel("level-a", 20);
-        testSession.RecordLevelCompletion("level-a", 20, 25, newShards: new List<string> { "b", "c" }, logEntriesRead: new List<string> { "logB", "logC" }, shotsTaken: 9, shotsHit: 3, teleports: 21, blockPushes: 4, hits: 2);
+        testSession.RecordLevelCompletion("level-a", 20, 25, newShardsCollected: new List<string> { "b", "c" }, newLogsReadByHandle: new List<string> { "logB", "logC" }, shots: 9, shotsHit: 3, teleports: 21, blockPushes: 4, hits: 2);
         testSession.StartLevel("level-a", 30);
-        testSession.RecordLevelCompletion("level-a", 30, 39, newShards: new List<string> { "d" }, logEntriesRead: new List<string> { "logD" }, shotsTaken: 11, shotsHit: 4, teleports: 19, blockPushes: 5, hits: 3);
+        testSession.RecordLevelCompletion("level-a", 30, 39, newShardsCollected: new List<string> { "d" }, newLogsReadByHandle: new List<string> { "logD" }, shots: 11, shotsHit: 4, teleports: 19, blockPushes: 5, hits: 3);
         
         // fastestCompletion is 5 from the second run (20 to 25); playtime is 9 + 5 + 9 = 23; shard
         // "c" arrives twice but is stored once, and the log list is likewise deduplicated.
@@ -149,8 +149,8 @@ public static class PlayerSessionTest
     {
         var testSession = new PlayerSession();
         testSession.StartLevel("level-a", 10);
-        testSession.RecordLevelCompletion("level-a", 10, 19, newShards: new List<string> { }, logEntriesRead: new List<string> { },
-                                          shotsTaken: 10, shotsHit: 0, teleports: 20, blockPushes: 0, hits: 1);
+        testSession.RecordLevelCompletion("level-a", 10, 19, newShardsCollected: new List<string> { }, newLogsReadByHandle: new List<string> { },
+                                          shots: 10, shotsHit: 0, teleports: 20, blockPushes: 0, hits: 1);
         // The trailing start adds to starts and recentlyPlayed but leaves playtime at the 9 from
         // the finished run.
         testSession.StartLevel("level-a", 20);
@@ -185,14 +185,14 @@ public static class PlayerSessionTest
     {
         PlayerSession testSession = new PlayerSession();
         testSession.StartLevel("level-a", 10);
-        testSession.RecordLevelCompletion("level-a", 10, 19, newShards: new List<string> { "a", "c" }, logEntriesRead: new List<string> { "logA", "logC" },
-                                          shotsTaken: 10, shotsHit: 0, teleports: 10, blockPushes: 0, hits: 0);
+        testSession.RecordLevelCompletion("level-a", 10, 19, newShardsCollected: new List<string> { "a", "c" }, newLogsReadByHandle: new List<string> { "logA", "logC" },
+                                          shots: 10, shotsHit: 0, teleports: 10, blockPushes: 0, hits: 0);
         testSession.StartLevel("level-b", 20);
-        testSession.RecordLevelCompletion("level-b", 20, 25, newShards: new List<string> { "b", "c" }, logEntriesRead: new List<string> { "logB", "logC" },
-                                          shotsTaken: 10, shotsHit: 0, teleports: 10, blockPushes: 0, hits: 0);
+        testSession.RecordLevelCompletion("level-b", 20, 25, newShardsCollected: new List<string> { "b", "c" }, newLogsReadByHandle: new List<string> { "logB", "logC" },
+                                          shots: 10, shotsHit: 0, teleports: 10, blockPushes: 0, hits: 0);
         testSession.StartLevel("level-c", 30);
-        testSession.RecordLevelCompletion("level-c", 30, 35, newShards: new List<string> { "d" }, logEntriesRead: new List<string> { "logD" },
-                                          shotsTaken: 10, shotsHit: 0, teleports: 10, blockPushes: 0, hits: 0);
+        testSession.RecordLevelCompletion("level-c", 30, 35, newShardsCollected: new List<string> { "d" }, newLogsReadByHandle: new List<string> { "logD" },
+                                          shots: 10, shotsHit: 0, teleports: 10, blockPushes: 0, hits: 0);
     }
     
     public static void TestSpecialCompletions()
@@ -200,14 +200,14 @@ public static class PlayerSessionTest
         PlayerSession testSession = new PlayerSession();
 
         testSession.StartLevel("level-a", 10);
-        testSession.RecordLevelCompletion("level-a", 10, 19, newShards: new List<string> { "a", "c" }, logEntriesRead: new List<string> {},
-                                          shotsTaken: 10, shotsHit: 0, teleports: 10, blockPushes: 0, hits: 0);
+        testSession.RecordLevelCompletion("level-a", 10, 19, newShardsCollected: new List<string> { "a", "c" }, newLogsReadByHandle: new List<string> {},
+                                          shots: 10, shotsHit: 0, teleports: 10, blockPushes: 0, hits: 0);
         // Holds the history object present after the first completion, so it can be compared with
         // the one after a repeat completion of the same shards.
         var firstHistory = testSession.historyByLevel["level-a"];
         testSession.StartLevel("level-a", 20);
-        testSession.RecordLevelCompletion("level-a", 20, 29, newShards: new List<string> { "a", "c" }, logEntriesRead: new List<string> {},
-                                          shotsTaken: 10, shotsHit: 0, teleports: 10, blockPushes: 0, hits: 0);
+        testSession.RecordLevelCompletion("level-a", 20, 29, newShardsCollected: new List<string> { "a", "c" }, newLogsReadByHandle: new List<string> {},
+                                          shots: 10, shotsHit: 0, teleports: 10, blockPushes: 0, hits: 0);
         var secondHistory = testSession.historyByLevel["level-a"];
     }
     
@@ -215,18 +215,18 @@ public static class PlayerSessionTest
     {
         PlayerSession testSession = new PlayerSession();
         testSession.StartLevel("level-a", 10);
-        testSession.RecordLevelCompletion("level-a", 10, 19, newShards: new List<string> {}, logEntriesRead: new List<string> { "logA" },
-                                          shotsTaken: 10, shotsHit: 1, teleports: 7, blockPushes: 2, hits: 3);
+        testSession.RecordLevelCompletion("level-a", 10, 19, newShardsCollected: new List<string> {}, newLogsReadByHandle: new List<string> { "logA" },
+                                          shots: 10, shotsHit: 1, teleports: 7, blockPushes: 2, hits: 3);
         testSession.StartLevel("level-a", 20);
         testSession.RecordLevelDied("level-a", 20, 29, new List<string> { "logB" },
-                                        shotsTaken: 11, shotsHit: 10, teleports: 2, blockPushes: 3, hits: 4);
+                                        shots: 11, shotsHit: 10, teleports: 2, blockPushes: 3, hits: 4);
         testSession.StartLevel("level-a", 30);
         testSession.RecordLevelRestarted("level-a", 30, 39, new List<string> { "logC" },
-                                             shotsTaken: 13, shotsHit: 10, teleports: 3, blockPushes: 4, hits: 5);
+                                             shots: 13, shotsHit: 10, teleports: 3, blockPushes: 4, hits: 5);
         testSession.StartLevel("level-a", 40);
         // Covers all four ways of ending a run, each with its own log read.
         testSession.RecordLevelQuit("level-a", 40, 49, new List<string> { "logD" },
-                                        shotsTaken: 17, shotsHit: 10, teleports: 4, blockPushes: 5, hits: 6 );
+                                        shots: 17, shotsHit: 10, teleports: 4, blockPushes: 5, hits: 6 );
         var history = testSession.historyByLevel["level-a"];
     }
 }

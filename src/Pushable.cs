@@ -161,7 +161,7 @@ public class Pushable : MonoBehaviour {
   private IEnumerator StartFalling() {
     _stack = GetPushableStack();
     isGrabbed = false;
-    var distance = MonoBehaviourSingleton<TerrainDb>.Get().ElevationFromFloor(transform.position.ToCell3());
+    float distance = MonoBehaviourSingleton<TerrainDb>.Get().ElevationFromFloor(transform.position.ToCell3());
     var targetY = transform.position.y - distance;
     var fallSpeed = new Vector3(0, -15, 0);
     foreach (var pushable in _stack) {

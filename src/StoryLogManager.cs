@@ -72,3 +72,19 @@ public class StoryLogManager : MonoBehaviour, ILogContainer {
       .ToArray();
   }
 }
+
+/// <summary>
+/// One story-log entry, as stored in the storyLog text asset.
+/// </summary>
+[System.Serializable]
+public struct LogEntry {
+  public string handle;
+  public string character;
+  public string date;
+  public string heading;
+  public string content;
+}
+
+public interface ILogContainer {
+  Dictionary<string, LogEntry> Entries();
+}

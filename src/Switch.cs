@@ -189,7 +189,8 @@ public class Switch : MonoBehaviour
         On,
         Off,
         PartialStart,
-        PartialStay
+        PartialStay,
+        Active = On,
     }
 
     private enum TriggerType

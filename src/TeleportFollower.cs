@@ -98,7 +98,7 @@ public class TeleportFollower : MonoBehaviour
     {
         // An object that is moving never teleports, including one that is falling.
         if (_pushable != null && _pushable.moving) return false;
-        return Util.TerrainCanTeleport(transform.position.ToCell3());
+        return Util.TerrainCanTeleport(transform.position.ToCell3(), telefollow: true, isRamp: false);
     }
 
     private enum VisualState

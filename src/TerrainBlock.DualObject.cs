@@ -135,11 +135,11 @@ public class DualObject : MonoBehaviour {
     }
 
     /// <summary>
-    /// Ramp blocks reject destinations on ramp faces.
+    /// Ramp blocks pass isRamp, so the ramp cell they stand in does not refuse them.
     /// </summary>
     private bool CanTeleport() {
         return Util.TerrainCanTeleport(transform.position.ToCell3(), 
-            unblockable: false, rampFacesNotAllowed: _block.IsRamp());
+            telefollow: false, isRamp: _block.IsRamp());
     }
 
     /// <summary>

@@ -1,7 +1,6 @@
 using System.Runtime.CompilerServices;
 using System;
 using System.Numerics;
-using DataStructures.ViliWonka.KDTree;
 using UnityEngine;
 using UnityEngine.AI;
 using Vector2 = UnityEngine.Vector2;
@@ -11,7 +10,6 @@ using UnityEngine.Rendering;
 using Unity.Mathematics;
 using Color = UnityEngine.Color;
 using Debug = UnityEngine.Debug;
-using Graphs;
 using Vector2Int = UnityEngine.Vector2Int;
 using Vector3Int = UnityEngine.Vector3Int;
 

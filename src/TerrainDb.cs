@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
-using ObtavoTest;
 using UnityEngine;
 using Vector3 = UnityEngine.Vector3;
 using Math = System.Math;

@@ -1,7 +1,6 @@
 using System.Runtime.CompilerServices;
 using System;
 using System.Numerics;
-using DataStructures.ViliWonka.KDTree;
 using UnityEngine;
 using Vector2 = UnityEngine.Vector2;
 using Vector3 = UnityEngine.Vector3;
@@ -9,7 +8,6 @@ using Drawing;
 using UnityEngine.Rendering;
 using Unity.Mathematics;
 using Color = UnityEngine.Color;
-using static ObtavoTest.SomeMath;
 
 /// <summary>
 /// A tile coordinate on the XZ plane: y here maps to the world z axis, as ToCell3 shows.

@@ -4,7 +4,7 @@ using System.IO;
 using UnityEngine;
 
 // General helpers that are expected to be used in many places.
-public static class Util {
+public static partial class Util {
     /// <summary>
     /// Hits on any of these layers count for shots; the string names must match the project's layer
     /// names exactly, or GetMask drops them from the mask.
@@ -217,7 +217,7 @@ public static class Util {
     }
 
     // Child of the given GameObject with the given name, or null
-    public static GameObject FindChildByName(GameObject parent, string name) {
+    public static GameObject FindChildByName(this GameObject parent, string name) {
         foreach (var child in ChildrenOf(parent)) {
             if (child.name == name) return child;
         }
@@ -226,7 +226,7 @@ public static class Util {
     }
 
     // Child of the given GameObject whose name starts with the given prefix, or null
-    public static GameObject FindChildWithNamePrefix(GameObject parent, string prefix) {
+    public static GameObject FindChildWithNamePrefix(this GameObject parent, string prefix) {
         foreach (var child in ChildrenOf(parent)) {
             if (child.name.StartsWith(prefix)) return child;
         }
@@ -343,9 +343,6 @@ public static class Util {
         return StripPathExtension(string.Join("/", pathParts[(resourcesIdx+1)..]));
     }
 
-    // the world the given world x position is in
-    public static WorldHalf GetWorldHalf(float xPos) => xPos < 0 ? WorldHalf.A : WorldHalf.B;
-
     public static WorldHalf GetWorldHalf(this Transform t) => GetWorldHalf(t.position.x);
 
     public static Vector3 GetColliderSize(Collider c) {
@@ -442,7 +439,7 @@ public static class Util {
     }
 
     // Print seconds as HH:mm:ss
-    public static string FormatDurationHHMMSS(long seconds) {
+    public static string FormatDurationHHMMSS(this long seconds) {
         long minutes = seconds / 60;
         seconds %= 60;
         long hours = minutes / 60;

@@ -11,7 +11,7 @@ public static partial class Util
     /// <summary>
     /// Gets the world half of the game at a given horizontal (x-axis) coordinate.
     /// </summary>
-    public static WorldHalf GetWorldHalf(float x)
+    public static WorldHalf GetWorldHalf(this float x)
     {
         // x = 0 counts as Right, which matches the Right rect starting at 0.
         return x >= 0 ? WorldHalf.Right : WorldHalf.Left;
@@ -63,15 +63,6 @@ public static partial class Util
     public static Vector2 WorldSize => new(30.0f, 20.0f);
 
     /// <summary>
-    /// Creates an exception for an unexpected enum value.
-    /// </summary>
-    /// <param name="invalidValue">The unexpected value</param>
-    public static Exception InvalidEnumValue<T>(T invalidValue) where T : unmanaged, Enum
-    {
-        return new Exception($"Received invalid value for {typeof(T).Name}: {invalidValue}");
-    }
-
-    /// <summary>
     /// Unsorted subset of the list without the elements at indexes specified by `removeIndexes`
     /// </summary>
     public static T[] SliceUnsortedSubsetWithoutIndexes<T>(T[] list, int[] removeIndexes, int startIndex, int endIndex)
@@ -111,4 +102,8 @@ public enum WorldHalf
 {
     Left = 0,
     Right = 1,
+    A = Left,
+    B = Right,
+    Outer = Left,
+    Inner = Right,
 }

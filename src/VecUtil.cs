@@ -27,7 +27,7 @@ public static partial class VecUtil {
     /// Moves at most maxDist toward `to` and also returns the distance left over. When from equals
     /// to, mag is 0 and the first branch is taken, so no division by zero happens.
     /// </summary>
-    public static (Vector2 res, float remaining) Approach(Vector2 from, Vector2 to, float maxDist) {
+    public static (Vector2 res, float remaining) Approach(this Vector2 from, Vector2 to, float maxDist) {
         Vector2 diff = to - from;
         float mag = diff.magnitude;
         if (mag <= maxDist) {
@@ -37,7 +37,7 @@ public static partial class VecUtil {
         }
     }
 
-    public static float RotSign(Vector2 from, Vector2 to, float onParallel = 1) {
+    public static float RotSign(this Vector2 from, Vector2 to, float onParallel = 1) {
         float cross = Vector2Cross(from, to);
         if (cross == 0) {
             return onParallel;
@@ -99,10 +99,10 @@ public static partial class VecUtil {
     /// <summary>
     /// Inverse of RotDeg: a yaw of 90 degrees gives (1, 0).
     /// </summary>
-    public static Vector2 FromRotDeg(float rot)
+    public static Vector2 FromRotDeg(this float rot)
         => (Quaternion.Euler(0, rot, 0) * Vector3.forward).ToXZ();
 
-    public static Vector2 RotateRad(Vector2 offset, float rad) {
+    public static Vector2 RotateRad(this Vector2 offset, float rad) {
         // The angle is negated so positive rad turns the vector clockwise, consistent with RotRad.
         rad *= -1; // undo unity computing all rotations as clockwise instead of counterclockwise
         return new Vector2(offset.x * Mathf.Cos(rad) - offset.y * Mathf.Sin(rad),

@@ -91,7 +91,7 @@ public static partial class VecUtil {
         return v;
     }
 
-    public static Vector3 Vec3ToGroundPlane(Vector3 v) {
+    public static Vector3 Vec3ToGroundPlane(this Vector3 v) {
         return new Vector3(v.x, 0.0f, v.z);
     }
 

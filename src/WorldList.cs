@@ -49,6 +49,16 @@ public struct Level
     }
 }
 
+[Serializable]
+public struct World
+{
+    public string title;
+    public Color color;
+    public Level[] levels;
+
+    public int shardCount => levels.Sum(l => l.shards.Length);
+}
+
 [CreateAssetMenu(fileName = "WorldList", menuName = "ScriptableObjects/Menus/WorldList", order = 1)]
 public class WorldList : ScriptableObject
 {
