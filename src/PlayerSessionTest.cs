@@ -22,19 +22,19 @@ public static class PlayerSessionTest
         testSession.StartLevel("level-a", 10);
 
         testSession.StartLevel("level-a", 20);
-        testSession.RecordLevelDied("level-a", 20, 21, new List<string>(), shots: 6, shotsHit: 5, teleports: 4, blockPushes: 3, hits: 2);
+        testSession.RecordLevelDied("level-a", 20, 21, new List<string>(), teleports: 6, shots: 5, shotsHit: 4, blockPushes: 3, hits: 2);
 
         testSession.StartLevel("level-a", 30);
-        testSession.RecordLevelRestarted("level-a", 30, 32, new List<string>(), shots: 7, shotsHit: 6, teleports: 5, blockPushes: 4, hits: 3);
+        testSession.RecordLevelRestarted("level-a", 30, 32, new List<string>(), teleports: 7, shots: 6, shotsHit: 5, blockPushes: 4, hits: 3);
         testSession.StartLevel("level-a", 40);
-        testSession.RecordLevelRestarted("level-a", 40, 43, new List<string>(), shots: 8, shotsHit: 7, teleports: 6, blockPushes: 5, hits: 4);
+        testSession.RecordLevelRestarted("level-a", 40, 43, new List<string>(), teleports: 8, shots: 7, shotsHit: 6, blockPushes: 5, hits: 4);
 
         testSession.StartLevel("level-b", 50);
-        testSession.RecordLevelDied("level-b", 50, 54, new List<string>(), shots: 9, shotsHit: 8, teleports: 7, blockPushes: 6, hits: 5);
+        testSession.RecordLevelDied("level-b", 50, 54, new List<string>(), teleports: 9, shots: 8, shotsHit: 7, blockPushes: 6, hits: 5);
         testSession.StartLevel("level-b", 60);
-        testSession.RecordLevelDied("level-b", 60, 65, new List<string>(), shots: 10, shotsHit: 9, teleports: 8, blockPushes: 7, hits: 6);
+        testSession.RecordLevelDied("level-b", 60, 65, new List<string>(), teleports: 10, shots: 9, shotsHit: 8, blockPushes: 7, hits: 6);
         
-        // Derived level-a totals: playtime 9 + 1 + 2 + 3 = 15, teleports 5 + 4 + 5 + 6 + 6 = 26
+        // Derived level-a totals: playtime 9 + 1 + 2 + 3 = 15, teleports 5 + 6 + 7 + 8 = 26
         // minus nothing; min/max and completion fields come only from the single completion, so
         // deaths and restarts add to totals but not to min/max.
         var expected = new PlayerSession
@@ -219,14 +219,14 @@ public static class PlayerSessionTest
                                           shots: 10, shotsHit: 1, teleports: 7, blockPushes: 2, hits: 3);
         testSession.StartLevel("level-a", 20);
         testSession.RecordLevelDied("level-a", 20, 29, new List<string> { "logB" },
-                                        shots: 11, shotsHit: 10, teleports: 2, blockPushes: 3, hits: 4);
+                                        teleports: 11, shots: 10, shotsHit: 2, blockPushes: 3, hits: 4);
         testSession.StartLevel("level-a", 30);
         testSession.RecordLevelRestarted("level-a", 30, 39, new List<string> { "logC" },
-                                             shots: 13, shotsHit: 10, teleports: 3, blockPushes: 4, hits: 5);
+                                             teleports: 13, shots: 10, shotsHit: 3, blockPushes: 4, hits: 5);
         testSession.StartLevel("level-a", 40);
         // Covers all four ways of ending a run, each with its own log read.
         testSession.RecordLevelQuit("level-a", 40, 49, new List<string> { "logD" },
-                                        shots: 17, shotsHit: 10, teleports: 4, blockPushes: 5, hits: 6 );
+                                        teleports: 17, shots: 10, shotsHit: 4, blockPushes: 5, hits: 6 );
         var history = testSession.historyByLevel["level-a"];
     }
 }

@@ -109,8 +109,9 @@ public static class SaveDataTest
                 gamepadCameraSensitivityY = 0.4f,
                 mouseCameraInvertX = true,
                 mouseCameraInvertY = true,
-                windowsMouseCameraSensitivityX = 0.5f,
-                windowsMouseCameraSensitivityY = 0.5f,
+                // The V0 mid sensitivity is the top of the Windows range (CameraController).
+                windowsMouseCameraSensitivityX = 1f,
+                windowsMouseCameraSensitivityY = 1f,
                 macMouseCameraSensitivityX = 0.5f,
                 macMouseCameraSensitivityY = 0.5f
             }
