@@ -19,6 +19,8 @@ public abstract class GameTest : IDisposable
     {
         Directory.CreateDirectory(DataDir);
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", DataDir);
+        Directory.CreateDirectory(OverlayDir);
+        Environment.SetEnvironmentVariable("GAME_RESOURCES_OVERLAY", OverlayDir);
         Engine.Reset();
         SetStatic(typeof(SaveData), "saveFile", "savedata0");
         SetStatic(typeof(SaveData), "_steamUserId", null);
@@ -35,6 +37,11 @@ public abstract class GameTest : IDisposable
 
     static void SetStatic(Type type, string field, object value) =>
         type.GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, value);
+
+    protected string OverlayDir => Path.Combine(DataDir, "overlay");
+
+    /// <summary>The build pipeline's BuildConfig asset for this run (JSON fields of BuildConfig).</summary>
+    protected void UseBuildConfig(string json) => File.WriteAllText(Path.Combine(OverlayDir, "BuildConfig.json"), json);
 
     /// <summary>Telemetry answer given on an earlier run.</summary>
     protected static void AnsweredPrivacyPrompt(bool optIn) => Telemetry.SetOptInPref(optIn);

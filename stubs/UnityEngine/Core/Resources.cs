@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Resources: loads plain files from the folder "Resources" next to the running assembly
-// (or $GAME_RESOURCES_DIR). Load(path) matches the file path + any extension. Loaded assets are cached (the same
+// (or $GAME_RESOURCES_DIR; $GAME_RESOURCES_OVERLAY, when set, is searched first). Load(path) matches the file path + any extension. Loaded assets are cached (the same
 // object is returned on repeat loads until Engine.Reset). What a file becomes depends on the type asked for:
 //  - TextAsset: the file's text.
 //  - GameObject (or a component type: that component on the prefab root): a prefab, described in JSON below. It is an
@@ -63,10 +63,19 @@ namespace UnityEngine
             return asset;
         }
 
+        // A folder named by $GAME_RESOURCES_OVERLAY is searched first: a run's own assets (e.g. a BuildConfig) over the
+        // shipped ones.
         private static string FindFile(string path)
         {
+            var overlay = Environment.GetEnvironmentVariable("GAME_RESOURCES_OVERLAY");
+            if (!string.IsNullOrEmpty(overlay) && FindFile(overlay, path) is string found) return found;
             var root = Environment.GetEnvironmentVariable("GAME_RESOURCES_DIR");
             if (string.IsNullOrEmpty(root)) root = Path.Combine(AppContext.BaseDirectory, "Resources");
+            return FindFile(root, path);
+        }
+
+        private static string FindFile(string root, string path)
+        {
             var rel = path.Replace('\\', '/').Trim('/');
             int slash = rel.LastIndexOf('/');
             var dir = slash < 0 ? root : Path.Combine(root, rel.Substring(0, slash));
