@@ -2,8 +2,9 @@
 // host/ and the tests (Reset, Step, Run, RunUntil). Engine messages (Awake, OnEnable, Start, FixedUpdate, Update,
 // LateUpdate, OnDisable, OnDestroy) are found by name, public or private, on the type or a base type (cached).
 // Frame: frameCount++ and time += 0.02 s unscaled (deltaTime = 0.02 * timeScale); FrameStarted; pending Start
-// calls; fixed steps (FixedUpdate, Physics.RunTriggers); Update; coroutines; Invoke timers; LateUpdate; deferred
-// Destroy; scene loads that are due. Exceptions thrown by game messages are logged (Debug.LogException), as Unity does.
+// calls; fixed steps (FixedUpdate, Physics.RunTriggers); Update; coroutines; async continuations (SyncContext.cs);
+// Invoke timers; LateUpdate; deferred Destroy; scene loads that are due. Exceptions thrown by game messages are
+// logged (Debug.LogException), as Unity does.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -53,11 +54,20 @@ namespace UnityEngine
             PlayerPrefs.ResetState();
             Application.ResetState();
             QuitRequested = false;
+            EngineSynchronizationContext.Instance.Clear();
             Log.Clear();
             Resetting?.Invoke();
         }
 
         public static void Step()
+        {
+            var outerContext = System.Threading.SynchronizationContext.Current;
+            System.Threading.SynchronizationContext.SetSynchronizationContext(EngineSynchronizationContext.Instance);
+            try { StepFrame(); }
+            finally { System.Threading.SynchronizationContext.SetSynchronizationContext(outerContext); }
+        }
+
+        private static void StepFrame()
         {
             Time.BeginFrame();
             FrameStarted?.Invoke();
@@ -77,6 +87,7 @@ namespace UnityEngine
             }
             RunPhase(m => m.Update);
             RunCoroutines();
+            EngineSynchronizationContext.Instance.RunPending();
             RunInvokes();
             RunPhase(m => m.LateUpdate);
             ProcessDestroys();
