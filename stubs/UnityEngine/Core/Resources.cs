@@ -188,7 +188,7 @@ namespace UnityEngine
                 }
             foreach (var type in added) go.AddRequired(type, false);
             if (node["children"] is JArray children)
-                foreach (JObject child in children) BuildNode(child, t, "GameObject", fills);
+                foreach (JObject child in children) BuildNode(child, go.transform, "GameObject", fills); // t may have been replaced by a RectTransform
             return go;
         }
     }
