@@ -12,6 +12,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -156,6 +157,16 @@ public static class LevelKit
             b.shape = TerrainBlock.Shape.Wall;
         });
 
+    /// <summary>A ramp in a cell, rising toward up (the player walks up it from the cell on the other side).</summary>
+    public static TerrainBlock Ramp(Cell3 cell, Dir.Flag up, Transform parent = null) =>
+        Inactive<TerrainBlock>("Ramp " + cell, parent, b =>
+        {
+            b.transform.position = cell.center;
+            b.transform.rotation = Dir.ToRotation(up);
+            b.traversability = TerrainBlock.Traversability.Ramp;
+            b.shape = TerrainBlock.Shape.Ramp;
+        });
+
     /// <summary>A shard picked up with Interact (its Interactable runs StartPickup, then CompletePickup).</summary>
     public static Shard Shard(Cell3 cell, string guid, Transform parent = null) =>
         Inactive<Shard>("Shard " + guid, parent, s =>
@@ -213,7 +224,8 @@ public static class LevelKit
             g.gameObject.AddComponent<RectTransform>();
             g.gameObject.AddComponent<ScreenBlur>().globalVolume = g.gameObject.AddComponent<UnityEngine.Rendering.Volume>();
         });
-        ui.levelComplete = Overlay<LevelComplete>("LevelComplete", ui.transform, c => c.shards = ShardRow(c.transform));
+        ui.levelComplete = Overlay<LevelComplete>("LevelComplete", ui.transform, c => c.shards = ShardRow(c.transform),
+            () => LevelManager.Get().OnEndMenuContinue());
         ui.areaComplete = Overlay<AreaComplete>("AreaComplete", ui.transform, a =>
         {
             a.shards = ShardRow(a.transform);
@@ -221,12 +233,12 @@ public static class LevelKit
                 a.unlockableTotalText = a.shardsCollectedText = a.shardsTotalText = a.playtimeValueText = Ui<TextMeshProUGUI>("Text", a.transform);
             a.displayFeedback = New("Display", a.transform).AddComponent<MMF_Player>();
             for (int i = 0; i < 3; i++) a.displayFeedback.FeedbacksList.Add(new MMF_TMPCountTo());
-        });
+        }, () => LevelManager.Get().OnEndMenuContinue());
         return ui;
     }
 
     /// <summary>A row of shard icons, made from inactive icon templates.</summary>
-    static ShardDisplay ShardRow(Transform parent)
+    public static ShardDisplay ShardRow(Transform parent)
     {
         var row = Ui<ShardDisplay>("Shards", parent);
         row.gameObject.AddComponent<HorizontalLayoutGroup>();
@@ -235,16 +247,22 @@ public static class LevelKit
         return row;
     }
 
-    /// <summary>An inactive end-of-level screen whose one menu option ("Continue") calls LevelManager.OnEndMenuContinue.</summary>
-    static T Overlay<T>(string name, Transform parent, Action<T> init) where T : Component
+    /// <summary>
+    /// An inactive overlay (end-of-level screen, menu...) with a MenuOptionController and one MenuOption per action, in
+    /// order (submit clicks the focused one), the way the game's overlays are wired.
+    /// </summary>
+    public static T Overlay<T>(string name, Transform parent, Action<T> init, params UnityAction[] options) where T : Component
     {
         var overlay = Inactive<T>(name, parent, o =>
         {
             init(o);
             var menu = New("Menu", o.transform).AddComponent<MenuOptionController>();
-            var option = Inactive<MenuOption>("Continue", menu.transform, m => m.label = Ui<TextMeshProUGUI>("Label", m.transform));
-            option.GetComponent<Button>().onClick.AddListener(option.OnButtonClick);
-            option.clickCallback.AddListener(() => LevelManager.Get().OnEndMenuContinue());
+            foreach (var action in options)
+            {
+                var option = Inactive<MenuOption>("Option", menu.transform, m => m.label = Ui<TextMeshProUGUI>("Label", m.transform));
+                option.GetComponent<Button>().onClick.AddListener(option.OnButtonClick);
+                option.clickCallback.AddListener(action);
+            }
         });
         overlay.gameObject.SetActive(false);
         return overlay;
@@ -262,15 +280,16 @@ public static class LevelKit
         return c;
     }
 
-    static T Ui<T>(string name, Transform parent) where T : Component
+    /// <summary>A UI object (RectTransform) under parent with component T.</summary>
+    public static T Ui<T>(string name, Transform parent) where T : Component
     {
         var go = New(name, parent);
         if (go.GetComponent<RectTransform>() == null) go.AddComponent<RectTransform>();
         return go.GetComponent<T>() ?? go.AddComponent<T>();
     }
 
-    /// <summary>A new object under parent; "A/B" makes the chain of children.</summary>
-    static GameObject New(string path, Transform parent)
+    /// <summary>The object at path under parent ("A/B": a chain of children), made where missing.</summary>
+    public static GameObject New(string path, Transform parent)
     {
         foreach (var name in path.Split('/'))
         {
