@@ -13,7 +13,7 @@ public class LevelPlayTests : GameTest
     [Fact]
     public void ShardAndExitCompleteTheLevelAndGoOn()
     {
-        LevelKit.OnLevelLoad(Level1, new[] { "E.S.X" }, new[] { "....." });
+        LevelKit.OnLevelLoad(Level1, new[] { "E.S.X" });
         LevelKit.PlayFromTitle(Level1);
 
         Assert.True(LevelKit.WalkTo(LevelKit.Cell(WorldHalf.A, 2, 0)));
