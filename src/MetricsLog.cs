@@ -2,6 +2,7 @@ using Newtonsoft.Json;
 using System;
 using System.IO;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 
 /// <summary>
@@ -11,6 +12,8 @@ public class MetricsLog
 {
     private static MetricsLog _instance;
     private readonly string _dataPath;
+    // Callers don't await their writes; appends wait their turn so lines from one frame don't overwrite each other.
+    private readonly SemaphoreSlim _writeLock = new SemaphoreSlim(1, 1);
 
     public static void InitSingleton(string logPath)
     {
@@ -53,7 +56,9 @@ public class MetricsLog
 
         string json = JsonConvert.SerializeObject(entry) + "\n";
 
-        await File.AppendAllTextAsync(_dataPath, json, Encoding.UTF8);
+        await _writeLock.WaitAsync();
+        try { await File.AppendAllTextAsync(_dataPath, json, Encoding.UTF8); }
+        finally { _writeLock.Release(); }
     }
 
     private struct LogEntry

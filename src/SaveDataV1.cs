@@ -149,9 +149,9 @@ public struct SaveDataV1
     {
         // An input of exactly 0.5 returns mid. For example, V0 x = 0.5 gives 0.015.
         if (a < 0.5f)
-            return Mathf.Lerp(min, mid, 0.5f * a);
+            return Mathf.Lerp(min, mid, 2f * a);
         else if (a > 0.5f)
-            return Mathf.Lerp(mid, max, 0.5f * (a + 1));
+            return Mathf.Lerp(mid, max, 2f * a - 1f);
         else
             return mid;
     }
