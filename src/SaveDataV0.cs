@@ -77,9 +77,7 @@ public struct SaveDataV0
         x.unlockedLevels ??= new List<string>();
         x.recentlyPlayed ??= new List<string>();
         x.logsReadByHandle ??= new List<string>();
-        // Null settings become an all-zero struct here, not Default(). FromSaveDataV0 then sees a
-        // non-null value and does not fall back to Default().
-        x.settings ??= new SettingsV0();
+        x.settings ??= SettingsV0.Default();
 
         return x;
     }

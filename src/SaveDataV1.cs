@@ -29,7 +29,7 @@ public struct SaveDataV1
         x.unlockedLevels ??= new List<string>();
         x.recentlyPlayed ??= new List<string>();
         x.logsReadByHandle ??= new List<string>();
-        // Unlike V0, missing settings fall back to Default() and not zeros.
+        // As in V0, missing settings fall back to Default() and not zeros.
         x.settings ??= PlayerSession.Settings.Default();
 
         return x;

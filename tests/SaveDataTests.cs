@@ -40,6 +40,18 @@ public class SaveDataTests : GameTest
     }
 
     [Fact]
+    public void V0FileWithoutSettingsGetsTheDefaults()
+    {
+        File.WriteAllText(SavePath, "{'version': 'SaveDataV0'}");
+        AnsweredPrivacyPrompt(false);
+        StartGame("TitleMenu");
+
+        Assert.Equal(1f, Session.settings.volumeMusic);
+        Assert.Equal(3, Session.settings.playerHealth);
+        Assert.Equal(0.5f, Session.settings.macMouseCameraSensitivityX);
+    }
+
+    [Fact]
     public void CorruptFileIsBackedUpAndReplaced()
     {
         File.WriteAllText(SavePath, "{ not json");

@@ -52,8 +52,8 @@ namespace Perf {
         }
 
         public void Clear() {
-            // _next is not reset, so writes may resume at an index beyond Count.
             _samples.Clear();
+            _next = 0;
         }
     }
 }
