@@ -29,7 +29,7 @@ public struct SaveDataV1
         x.unlockedLevels ??= new List<string>();
         x.recentlyPlayed ??= new List<string>();
         x.logsReadByHandle ??= new List<string>();
-        // Unlike V0, missing settings fall back to Default() and not zeros.
+        // As in V0, missing settings fall back to Default() and not zeros.
         x.settings ??= PlayerSession.Settings.Default();
 
         return x;
@@ -149,9 +149,9 @@ public struct SaveDataV1
     {
         // An input of exactly 0.5 returns mid. For example, V0 x = 0.5 gives 0.015.
         if (a < 0.5f)
-            return Mathf.Lerp(min, mid, 0.5f * a);
+            return Mathf.Lerp(min, mid, 2f * a);
         else if (a > 0.5f)
-            return Mathf.Lerp(mid, max, 0.5f * (a + 1));
+            return Mathf.Lerp(mid, max, 2f * a - 1f);
         else
             return mid;
     }
