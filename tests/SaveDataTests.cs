@@ -86,9 +86,10 @@ public class SaveDataTests : GameTest
 
         Assert.True(Engine.RunUntil(() => Engine.Log.Contains("[Log] Finished load for scene TitleMenu, load time 0.02"), 10));
 
-        // The writes are not awaited by the game: wait for the three lines of the one scene load.
+        // The writes are not awaited by the game, and their continuations run on the frame loop: run frames until the
+        // three lines of the one scene load are there.
         var path = Path.Combine(DataDir, "metrics.log");
-        Assert.True(SpinWait.SpinUntil(() => File.Exists(path) && File.ReadAllText(path).Count(c => c == '\n') == 3, 5000), File.ReadAllText(path));
+        Assert.True(SpinWait.SpinUntil(() => { Engine.Step(); return File.Exists(path) && File.ReadAllText(path).Count(c => c == '\n') == 3; }, 5000), File.ReadAllText(path));
         var lines = File.ReadAllLines(path).Select(JObject.Parse).ToList();
         Assert.Equal(new[] { "memory", "sceneLoad", "memory" }, lines.Select(l => (string)l["metric"]));
         Assert.Equal(new[] { "sceneExit", "TitleMenu", "sceneEnter" },
