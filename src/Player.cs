@@ -1146,12 +1146,13 @@ public class Player : MonoBehaviourSingleton<Player>
 		// The short wait lets the teleport feedback start before the player moves.
 		yield return new WaitForSeconds(0.1f);
 		
+		var oldPos = transform.position;
 		_motionState.SnapToCell(destination.ToCell3(), MonoBehaviourSingleton<TerrainDb>.Get());
 		SyncMotionState();
 
 		// The cooldown is measured from the arrival, not from the key press.
 		_lastTeleportTime = Time.time;
-		DoTeleportEffects(transform.position, destination);
+		DoTeleportEffects(oldPos, destination);
 
 		SceneComponentList<TeleportFollowerList, TeleportFollower>.Get().OnPlayerTeleport();
 
