@@ -230,8 +230,8 @@ public static class Dir
             return true;
         }
 
-        // East straddles the 0 and 2pi wrap, so both ends are checked.
-        if (rad >= MathUtil.TwoPi - toleranceRads || rad <= toleranceRads)
+        // East straddles the 0 and 2pi wrap, so both ends are checked, each with half the range as above.
+        if (rad >= MathUtil.TwoPi - toleranceRads / 2 || rad <= toleranceRads / 2)
         {
             res = Flag.East;
             return true;
