@@ -51,6 +51,19 @@ namespace MoreMountains.Feedbacks
         public float RemapShadowStrengthOne;
     }
 
+    // Holds the sequence for PauseDuration seconds: a player holding one completes that much later (MMF_Player).
+    [Serializable]
+    public class MMF_Pause : MMF_Feedback
+    {
+        public float PauseDuration = 1f;
+
+        public override float FeedbackDuration
+        {
+            get => PauseDuration;
+            set => PauseDuration = value;
+        }
+    }
+
     [Serializable]
     public class MMF_Scale : MMF_Feedback
     {

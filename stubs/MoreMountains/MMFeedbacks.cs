@@ -1,7 +1,8 @@
 // Stand-in for the Feel library's players (MoreMountains.Feedbacks): MMFeedbacks, MMF_Player,
 // MMFeedbacksEvents (per-player UnityEvents) and the static MMFeedbacksEvent channel.
 // Playing completes at once: PlayFeedbacks raises Play, then Complete, inside the call (IsPlaying is
-// true only in between), both as the player's Events.OnPlay/OnComplete and on the static
+// true only in between; a player holding MMF_Pause entries completes after their summed durations, on
+// scaled time), both as the player's Events.OnPlay/OnComplete and on the static
 // MMFeedbacksEvent channel (always; the real library sends the static ones only when enabled).
 // A player that is not active and enabled does not play. No feedback has any visual effect.
 using System;
@@ -67,7 +68,21 @@ namespace MoreMountains.Feedbacks
             IsPlaying = true;
             Events.OnPlay.Invoke();
             MMFeedbacksEvent.Trigger(this, MMFeedbacksEvent.EventTypes.Play);
+            float pause = PauseDuration();
+            if (pause > 0)
+            {
+                StartCoroutine(CompleteAfter(pause));
+                return;
+            }
             Complete();
+        }
+
+        protected virtual float PauseDuration() => 0f;
+
+        System.Collections.IEnumerator CompleteAfter(float seconds)
+        {
+            yield return new WaitForSeconds(seconds);
+            if (IsPlaying) Complete();
         }
 
         public virtual void StopFeedbacks()
@@ -95,6 +110,13 @@ namespace MoreMountains.Feedbacks
     {
         // Public so prefab JSON can fill it (element types are the MMF_* classes).
         public List<MMF_Feedback> FeedbacksList = new List<MMF_Feedback>();
+
+        protected override float PauseDuration()
+        {
+            float total = 0f;
+            foreach (var pause in GetFeedbacksOfType<MMF_Pause>()) total += pause.PauseDuration;
+            return total;
+        }
 
         /// <summary>The first held feedback of type T, or null.</summary>
         public T GetFeedbackOfType<T>() where T : MMF_Feedback
