@@ -220,9 +220,9 @@ public class LevelSelectMenu : MonoBehaviourSingleton<LevelSelectMenu>
         else
         {
             SfxManager.Get().Play("sfxLevelUnlockSuccessA");
+            button.DoUnlockEffects();
             // Input stays off until FinishUnlock restores menu mode after the unlock animation.
             _gm.input.SetInputMode(GameInputManager.InputMode.None);
-            button.DoUnlockEffects();
             _gm.UnlockLevel(button.level.id);
         }
     }

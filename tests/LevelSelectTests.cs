@@ -40,7 +40,8 @@ public class LevelSelectTests : GameTest
         {""name"": ""Lock"", ""components"": [{""type"": ""Image""}]}, {""name"": ""Done"", ""components"": [{""type"": ""Image""}]},
         {""name"": ""New"", ""components"": [{""type"": ""Image""}]}, {""name"": ""Click"", ""components"": [{""type"": ""MMF_Player""}]},
         {""name"": ""Shards"", ""components"": [{""type"": ""ShardDisplay"", ""fields"": {""collectedPrefab"": {""$res"": ""Heading""}, ""uncollectedPrefab"": {""$res"": ""Heading""}}}]},
-        {""name"": ""Unlock"", ""components"": [{""type"": ""MMF_Player"", ""fields"": {""Events"": {""OnComplete"": {""m_PersistentCalls"": [
+        {""name"": ""Unlock"", ""components"": [{""type"": ""MMF_Player"", ""fields"": {
+          ""FeedbacksList"": [{""$type"": ""MMF_Pause"", ""PauseDuration"": 0.5}], ""Events"": {""OnComplete"": {""m_PersistentCalls"": [
           {""target"": {""$ref"": """", ""type"": ""LevelSelectButton""}, ""method"": ""OnUnlockFeedbackComplete""}]}}}}]}]}";
 
     LevelSelectMenu _menu;
@@ -129,6 +130,8 @@ public class LevelSelectTests : GameTest
         locked.GetComponent<Button>().onClick.Invoke();
         Engine.Run(5);
         Assert.Equal(new[] { Id(0, 3) }, Save["unlockedLevels"].ToObject<string[]>());
+        Assert.Equal(GameInputManager.InputMode.None, Gm.input.inputMode);
+        Engine.Run(30);
         Assert.Equal(GameInputManager.InputMode.Menu, Gm.input.inputMode);
         AssertNoErrors();
     }
