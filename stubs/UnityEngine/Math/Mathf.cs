@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Mathf: float math helpers with Unity's semantics
-// (Sign(0) = 1, RoundToInt rounds halves to even, Approximately with a relative tolerance).
+// (Sign(0) = 1, Approximately with a relative tolerance).
 using System;
 
 namespace UnityEngine
@@ -34,8 +34,6 @@ namespace UnityEngine
 
         public static float Floor(float f) => (float)Math.Floor(f);
         public static int FloorToInt(float f) => (int)Math.Floor(f);
-        public static int CeilToInt(float f) => (int)Math.Ceiling(f);
-        public static int RoundToInt(float f) => (int)Math.Round(f, MidpointRounding.ToEven);
 
         public static float Clamp(float value, float min, float max) => value < min ? min : (value > max ? max : value);
         public static float Clamp01(float value) => value < 0f ? 0f : (value > 1f ? 1f : value);
@@ -48,11 +46,6 @@ namespace UnityEngine
             return Clamp01((value - a) / (b - a));
         }
 
-        public static float LerpAngle(float a, float b, float t)
-        {
-            return a + DeltaAngle(a, b) * Clamp01(t);
-        }
-
         public static float MoveTowards(float current, float target, float maxDelta)
         {
             if (Math.Abs(target - current) <= maxDelta) return target;
@@ -63,12 +56,6 @@ namespace UnityEngine
         public static float Repeat(float t, float length)
         {
             return Clamp(t - (float)Math.Floor(t / length) * length, 0f, length);
-        }
-
-        public static float PingPong(float t, float length)
-        {
-            t = Repeat(t, length * 2f);
-            return length - Math.Abs(t - length);
         }
 
         // Shortest signed difference in degrees from current to target, in [-180, 180].

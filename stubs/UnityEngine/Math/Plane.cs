@@ -17,7 +17,6 @@ namespace UnityEngine
             m_Distance = -Vector3.Dot(m_Normal, inPoint);
         }
 
-        public float GetDistanceToPoint(Vector3 point) => Vector3.Dot(m_Normal, point) + m_Distance;
 
         // True when the ray hits the plane in front of its origin; enter = distance along the ray
         // (0 when parallel; negative when the plane is behind the origin, then false).

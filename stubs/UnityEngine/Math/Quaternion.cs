@@ -156,8 +156,6 @@ namespace UnityEngine
             return SlerpUnclamped(from, to, Math.Min(1f, maxDegreesDelta / angle));
         }
 
-        public static Quaternion Slerp(Quaternion a, Quaternion b, float t) => SlerpUnclamped(a, b, Mathf.Clamp01(t));
-
         private static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)
         {
             float d = Dot(a, b);
@@ -169,8 +167,6 @@ namespace UnityEngine
             float wb = (float)(Math.Sin(t * theta) / sinT);
             return Normalize(new Quaternion(wa * a.x + wb * b.x, wa * a.y + wb * b.y, wa * a.z + wb * b.z, wa * a.w + wb * b.w));
         }
-
-        public static Quaternion Lerp(Quaternion a, Quaternion b, float t) => LerpUnclamped(a, b, Mathf.Clamp01(t));
 
         private static Quaternion LerpUnclamped(Quaternion a, Quaternion b, float t)
         {

@@ -46,15 +46,6 @@ namespace UnityEngine.Events
             (m_Listeners ??= new List<Delegate>()).Add(d);
         }
 
-        protected void Remove(Delegate d)
-        {
-            if (d == null || m_Listeners == null) return;
-            int i = m_Listeners.LastIndexOf(d);
-            if (i >= 0) m_Listeners.RemoveAt(i);
-        }
-
-        public void RemoveAllListeners() => m_Listeners?.Clear();
-
         // Snapshot so listeners may add/remove listeners while being called.
         protected Delegate[] Snapshot() => m_Listeners == null ? Array.Empty<Delegate>() : m_Listeners.ToArray();
     }
@@ -63,7 +54,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => Add(call);
-        public void RemoveListener(UnityAction call) => Remove(call);
 
         public void Invoke()
         {
@@ -76,7 +66,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) => Add(call);
-        public void RemoveListener(UnityAction<T0> call) => Remove(call);
 
         public void Invoke(T0 arg0)
         {
@@ -89,7 +78,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0, T1> : UnityEventBase
     {
         public void AddListener(UnityAction<T0, T1> call) => Add(call);
-        public void RemoveListener(UnityAction<T0, T1> call) => Remove(call);
 
         public void Invoke(T0 arg0, T1 arg1)
         {
@@ -102,7 +90,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0, T1, T2> : UnityEventBase
     {
         public void AddListener(UnityAction<T0, T1, T2> call) => Add(call);
-        public void RemoveListener(UnityAction<T0, T1, T2> call) => Remove(call);
 
         public void Invoke(T0 arg0, T1 arg1, T2 arg2)
         {

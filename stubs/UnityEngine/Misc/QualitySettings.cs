@@ -12,8 +12,6 @@ namespace UnityEngine
             Engine.Resetting += () => s_Level = DefaultLevel;
         }
 
-        public static string[] names => (string[])s_Names.Clone();
-
         public static int GetQualityLevel() => s_Level;
 
         public static void SetQualityLevel(int index, bool applyExpensiveChanges = true)
