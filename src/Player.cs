@@ -318,7 +318,7 @@ public class Player : MonoBehaviourSingleton<Player>
 	
 	public void OnTeleport()
 	{
-		if (IsPushingOrGrabbing())
+		if (IsPushingOrGrabbing() || _teleporting)
 			return;
 		// A null last time means no teleport has happened yet, so the first teleport is never held
 		// back by the cooldown.

@@ -31,6 +31,27 @@ public class TeleportTests : GameTest
     }
 
     [Fact]
+    public void ASecondPressWhileTeleportingIsIgnored()
+    {
+        LevelKit.OnLevelLoad(Level, new[] { "E.." }, new[] { "..X" });
+        LevelKit.PlayFromTitle(Level);
+
+        InputTest.Tap("Teleport");
+        Engine.Run(2);
+        InputTest.Tap("Teleport");
+        Engine.Run(150); // past the music's two second crossfade
+        Assert.Equal(LevelKit.Cell(WorldHalf.B, 0, 0), LevelKit.PlayerCell);
+        var music = MusicManager.Get();
+        Assert.True(music.sourceDualB.volume > music.sourceDualA.volume);
+
+        LevelKit.Hold(Vector3.right);
+        Assert.True(Engine.RunUntil(() => LevelManager.Get().state == LevelManager.State.Completed, 200));
+        var save = JObject.Parse(File.ReadAllText(Path.Combine(DataDir, "savedata0")));
+        Assert.Equal(1, (int)save["historyByLevel"][LevelId]["totalTeleports"]);
+        AssertNoErrors();
+    }
+
+    [Fact]
     public void TeleportIntoABlockedCellIsRefused()
     {
         LevelKit.OnLevelLoad(Level, new[] { "E" }, new[] { "#" });
