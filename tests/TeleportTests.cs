@@ -91,6 +91,8 @@ public class TeleportTests : GameTest
         var probes = Object.FindObjectsOfType<Probe>().OrderBy(p => p.transform.position.x).ToArray();
         Assert.Equal(new[] { LevelKit.Cell(WorldHalf.A, 0, 0), LevelKit.Cell(WorldHalf.B, 0, 0) }, probes.Select(p => p.transform.position.ToCell3()));
         Assert.Equal(new[] { false, true }, probes.Select(p => p.playerShadow.activeSelf));
+        Engine.Run(500); // the particles' duration and lifetime, 5 s each
+        Assert.Empty(Object.FindObjectsOfType<Probe>());
         AssertNoErrors();
     }
 

@@ -88,19 +88,43 @@ namespace UnityEngine
 
     public enum ParticleSystemStopBehavior { StopEmittingAndClear, StopEmitting }
 
-    // isPlaying is true from Play until Stop; nothing is emitted.
+    public enum ParticleSystemStopAction { None, Disable, Destroy, Callback }
+
+    // Plays on awake (Unity's default) and from Play until Stop; nothing is emitted. A system that does not loop stops by
+    // itself once its duration plus start lifetime have passed (scaled time). Stopping with stop action Callback sends
+    // OnParticleSystemStopped to the GameObject.
     public class ParticleSystem : Component
     {
         [SerializeField] float m_Duration = 5f;
         [SerializeField] float m_StartLifetime = 5f;
+        [SerializeField] bool m_Looping = true;
+        [SerializeField] bool m_PlayOnAwake = true;
+        [SerializeField] ParticleSystemStopAction m_StopAction;
+        float _time;
 
         public bool isPlaying { get; private set; }
 
         public MainModule main => new MainModule(this);
 
-        public void Play() => isPlaying = true;
-        public void Stop() => isPlaying = false;
-        public void Stop(bool withChildren, ParticleSystemStopBehavior stopBehavior) => isPlaying = false;
+        void Awake() { if (m_PlayOnAwake) Play(); }
+
+        void Update()
+        {
+            if (!isPlaying || m_Looping) return;
+            _time += Time.deltaTime;
+            if (_time + Engine.Eps >= m_Duration + m_StartLifetime) Stop();
+        }
+
+        public void Play() { if (!isPlaying) _time = 0f; isPlaying = true; }
+
+        public void Stop()
+        {
+            if (!isPlaying) return;
+            isPlaying = false;
+            if (m_StopAction == ParticleSystemStopAction.Callback) SendMessage("OnParticleSystemStopped");
+        }
+
+        public void Stop(bool withChildren, ParticleSystemStopBehavior stopBehavior) => Stop();
 
         public struct MainModule
         {
