@@ -133,4 +133,18 @@ public class PauseMenuTests : GameTest
         Assert.False(Engine.QuitRequested);
         AssertNoErrors();
     }
+
+    [Fact]
+    public void QuitGameInADemoShowsTheStorePrompt()
+    {
+        UseBuildConfig("{\"demo\": true}");
+        LevelKit.PlayFromTitle(Level1);
+        Pause();
+        Down(4);
+        Tap("Submit");   // Quit -> confirm
+        Down(1);
+        Tap("Submit");   // quit game
+        RunUntilScene("DemoQuitCTA");
+        AssertNoErrors();
+    }
 }

@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.SceneManagement: scenes have no content. A load (LoadScene or LoadSceneAsync) happens at
 // the end of the frame it was requested in (or of the next frame, when requested between frames): every object whose
-// root is not DontDestroyOnLoad is destroyed (OnDisable/OnDestroy), the scene named by the last path segment becomes
+// root is not DontDestroyOnLoad is destroyed (every OnDisable, then every OnDestroy), the scene named by the last path segment becomes
 // active, and sceneLoaded is raised, where a test can build the scene's objects. The AsyncOperation is done from the
 // following frame.
 using System.Collections.Generic;
@@ -59,8 +59,11 @@ namespace UnityEngine.SceneManagement
             Pending.Clear();
             foreach (var (path, op) in due)
             {
-                foreach (var go in Engine.gameObjects.ToArray())
-                    if (!go.destroyed && go.transform.parentT == null && go.ownScene != ddol) Engine.DestroyNow(go);
+                var roots = Engine.gameObjects.FindAll(go => !go.destroyed && go.transform.parentT == null && go.ownScene != ddol);
+                // As in Unity, every behaviour of the scene gets OnDisable before any gets OnDestroy.
+                foreach (var go in roots)
+                    if (!go.destroyed && go.activeInHierarchy) Engine.DeactivateTree(go);
+                foreach (var go in roots) Engine.DestroyNow(go);
                 var name = path.Substring(path.LastIndexOf('/') + 1);
                 if (name.EndsWith(".unity")) name = name.Substring(0, name.Length - ".unity".Length);
                 active = new SceneData(name);
