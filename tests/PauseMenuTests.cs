@@ -89,9 +89,11 @@ public class PauseMenuTests : GameTest
     public void PauseStopsTimeAndResumeBringsItBack()
     {
         LevelKit.PlayFromTitle(Level1);
+        Assert.Equal("cursor-gameplay", Cursor.texture?.name);
         Pause();
         Assert.Equal(0f, Time.timeScale);
         Assert.Equal(0f, HudAlpha);
+        Assert.Equal("cursor-menu", Cursor.texture?.name);
 
         Tap("Submit");   // Resume
         Assert.Equal(LevelManager.State.Gameplay, State);

@@ -34,8 +34,8 @@ namespace UnityEngine
         public static bool visible { get => s_Visible; set => s_Visible = value; }
         public static CursorLockMode lockState { get => s_LockState; set => s_LockState = value; }
 
-        // Last SetCursor arguments (kept, never drawn).
-        private static Texture2D texture;
+        // Last SetCursor arguments (kept, never drawn; a test reads the texture).
+        public static Texture2D texture { get; private set; }
         private static Vector2 hotspot;
         private static CursorMode mode;
 
