@@ -335,6 +335,11 @@ public class GameManager : MonoBehaviour
     _buildConfig = BuildConfig.Load();
 
     debug = DebugSettings.Default();
+    var debugSettingsPath = Path.Join("dev", "debug-settings.json");
+    if (File.Exists(debugSettingsPath))
+    {
+      JsonConvert.PopulateObject(File.ReadAllText(debugSettingsPath), debug);
+    }
     debug.enabled = _buildConfig.enableDebug;
 
     if (_buildConfig.enableMetricsLog)

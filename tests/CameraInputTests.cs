@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using TMPro;
@@ -39,8 +40,10 @@ public class CameraInputTests : GameTest
     public void StepRotationTurnsTheCameraAndThePushFrame()
     {
         UseBuildConfig("{\"enableDebug\": true}");
-        // The step camera, as a developer's debug settings choose it.
-        OnSceneLoad(Level1, () => GameManager.Get().debug.cameraControlMode = CameraController.ControlMode.Step);
+        // The step camera, as a developer's debug settings file beside the program chooses it.
+        Directory.CreateDirectory(Path.Combine(DataDir, "dev"));
+        File.WriteAllText(Path.Combine(DataDir, "dev", "debug-settings.json"), "{\"cameraControlMode\": \"Step\"}");
+        Directory.SetCurrentDirectory(DataDir);
         Pushable crate = null;
         LevelKit.OnLevelLoad(Level1, new[] { "...", "...", ".E.", "..." }, extra: lv =>
         {

@@ -32,6 +32,7 @@ public abstract class GameTest : IDisposable
     public void Dispose()
     {
         Engine.Reset();
+        Directory.SetCurrentDirectory(AppContext.BaseDirectory);
         try { Directory.Delete(DataDir, true); } catch (IOException) { }
     }
 
