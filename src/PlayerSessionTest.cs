@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 
 /// <summary>
 /// Each test replays StartLevel/Record* calls with explicit integer times and checks the resulting
-/// PlayerSession; several tests only replay calls and assert nothing.
+/// PlayerSession.
 /// </summary>
 public static class PlayerSessionTest
 {
@@ -193,6 +193,13 @@ public static class PlayerSessionTest
         testSession.StartLevel("level-c", 30);
         testSession.RecordLevelCompletion("level-c", 30, 35, newShardsCollected: new List<string> { "d" }, newLogsReadByHandle: new List<string> { "logD" },
                                           shots: 10, shotsHit: 0, teleports: 10, blockPushes: 0, hits: 0);
+
+        // Shards stay with the level that collected them, so "c" is held by both level-a and
+        // level-b; the read logs are shared by the session and hold "logC" once.
+        JankTest.AssertJsonEquivalent(testSession.historyByLevel["level-a"].shardsCollected, new List<string> { "a", "c" });
+        JankTest.AssertJsonEquivalent(testSession.historyByLevel["level-b"].shardsCollected, new List<string> { "b", "c" });
+        JankTest.AssertJsonEquivalent(testSession.historyByLevel["level-c"].shardsCollected, new List<string> { "d" });
+        JankTest.AssertJsonEquivalent(testSession.logsReadByHandle, new List<string> { "logA", "logB", "logC", "logD" });
     }
     
     public static void TestSpecialCompletions()
@@ -209,6 +216,7 @@ public static class PlayerSessionTest
         testSession.RecordLevelCompletion("level-a", 20, 29, newShardsCollected: new List<string> { "a", "c" }, newLogsReadByHandle: new List<string> {},
                                           shots: 10, shotsHit: 0, teleports: 10, blockPushes: 0, hits: 0);
         var secondHistory = testSession.historyByLevel["level-a"];
+        JankTest.AssertJsonEquivalent(secondHistory.shardsCollected, firstHistory.shardsCollected);
     }
     
     public static void TestFailureRestartStatRecording()
@@ -228,5 +236,19 @@ public static class PlayerSessionTest
         testSession.RecordLevelQuit("level-a", 40, 49, new List<string> { "logD" },
                                         teleports: 17, shots: 10, shotsHit: 4, blockPushes: 5, hits: 6 );
         var history = testSession.historyByLevel["level-a"];
+
+        // Deaths, restarts and quits add to the totals and counts only; min/max, completion times
+        // and fastestCompletion come from the single completion. Playtime is 9 for each run.
+        var expected = new PlayerSession.LevelHistory
+        {
+            firstStart = 10, lastStart = 40,
+            totalStarts = 4, totalCompletions = 1, totalDeaths = 1, totalRestarts = 1, totalQuits = 1,
+            totalPlaytime = 36, totalTeleports = 48, totalShots = 40, totalShotsHit = 10, totalBlockPushes = 14, totalHits = 18,
+            firstCompletion = 19, lastCompletion = 19, fastestCompletion = 9,
+            minShots = 10, maxShots = 10, minTeleports = 7, maxTeleports = 7, minHits = 3, maxHits = 3,
+            shardsCollected = new List<string> { },
+        };
+        JankTest.AssertJsonEquivalent(history, expected);
+        JankTest.AssertJsonEquivalent(testSession.logsReadByHandle, new List<string> { "logA", "logB", "logC", "logD" });
     }
 }

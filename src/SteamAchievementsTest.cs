@@ -7,7 +7,7 @@ using PH = PlayerSession.LevelHistory;
 
 /// <summary>
 /// Feeds hand-built play histories and read-log lists to SteamAchievements.GetAchievements. Each
-/// test's expected achievements live in a local list that is never compared against the result.
+/// test's expected achievements are compared, in any order, against the result.
 /// </summary>
 public static class SteamAchievementsTest{
 
@@ -84,23 +84,33 @@ public static class SteamAchievementsTest{
   }
 
   /// <summary>
+  /// Throws unless the earned achievements are exactly the expected ones, in any order.
+  /// </summary>
+  private static void AssertAchievements(IReadOnlyCollection<string> expected, List<string> earned){
+    if (!JankTest.SameContents(expected, earned)){
+      throw new Exception($"expected [{string.Join(",", expected)}], got [{string.Join(",", earned)}]");
+    }
+  }
+
+  /// <summary>
   /// With nothing played or read, the call should run without any achievement.
   /// </summary>
   public static void TestEmptyHistory(){
     WorldList worldList = WorldListFixture();
     ILogContainer logs = LogsFixture();
 
-    SteamAchievements.GetAchievements(new(){
+    var earned = SteamAchievements.GetAchievements(new(){
         historyByLevel = new(),
         logsReadByHandle = new()
     }, worldList, logs);
+    AssertAchievements(new List<string>(), earned);
   }
 
   public static void TestWorld1Complete(){
 
     // World 1's only free level is "1.1", so finishing it is enough for AREA_COMPLETE_1 while
     // "1.2" is still unplayed.
-    SteamAchievements.GetAchievements(new(){
+    var earned = SteamAchievements.GetAchievements(new(){
         historyByLevel = new(){
           {"1.1",new PH{firstCompletion=1,shardsCollected=new()}}
         },
@@ -108,12 +118,13 @@ public static class SteamAchievementsTest{
     }, WorldListFixture(), LogsFixture());
 
     List<String> achievements = new(){"AREA_COMPLETE_1"};
+    AssertAchievements(achievements, earned);
   }
 
   public static void TestWorld1And2Complete(){
 
     // Worlds 1 and 2 have their free levels finished, and no bonus levels are played.
-    SteamAchievements.GetAchievements(new(){
+    var earned = SteamAchievements.GetAchievements(new(){
         historyByLevel = new(){
           {"1.1",new PH{firstCompletion=1,shardsCollected=new()}},
           {"2.1",new PH{firstCompletion=1,shardsCollected=new()}},
@@ -123,13 +134,14 @@ public static class SteamAchievementsTest{
     }, WorldListFixture(), LogsFixture());
 
     List<String> achievements = new(){"AREA_COMPLETE_1","AREA_COMPLETE_2"};
+    AssertAchievements(achievements, earned);
   }
 
   public static void TestAllWorldsComplete(){
 
     // All free levels of every world are finished, so each world is complete without its bonus
     // levels.
-    SteamAchievements.GetAchievements(new(){
+    var earned = SteamAchievements.GetAchievements(new(){
         historyByLevel = new(){
           {"1.1",new PH{firstCompletion=1,shardsCollected=new()}},
           {"2.1",new PH{firstCompletion=1,shardsCollected=new()}},
@@ -148,13 +160,14 @@ public static class SteamAchievementsTest{
       "AREA_COMPLETE_3",
       "AREA_COMPLETE_4",
     };
+    AssertAchievements(achievements, earned);
   }
 
   public static void TestBonusAny(){
 
     // Bonus level "2.3" alone gives BONUS_ANY, but AREA_COMPLETE_2 stays missing because "2.2" is
     // unplayed.
-    SteamAchievements.GetAchievements(new(){
+    var earned = SteamAchievements.GetAchievements(new(){
         historyByLevel = new(){
           {"2.1",new PH{firstCompletion=1,shardsCollected=new()}},
           {"2.3",new PH{firstCompletion=1,shardsCollected=new()}}
@@ -163,6 +176,7 @@ public static class SteamAchievementsTest{
     }, WorldListFixture(), LogsFixture());
 
     List<String> achievements = new(){"BONUS_ANY"};
+    AssertAchievements(achievements, earned);
   }
 
   public static void TestBonusWorld1(){
@@ -174,13 +188,14 @@ public static class SteamAchievementsTest{
 
 
     // Finishing both levels of world 1 gives its area, any-bonus and world-bonus awards together.
-    SteamAchievements.GetAchievements(new(){
+    var earned = SteamAchievements.GetAchievements(new(){
         historyByLevel = new(){
           {"1.1",new PH{firstCompletion=1,shardsCollected=new()}},
           {"1.2",new PH{firstCompletion=1,shardsCollected=new()}}
         },
         logsReadByHandle = new()
     }, WorldListFixture(), LogsFixture());
+    AssertAchievements(achievements, earned);
 
   }
 
@@ -192,7 +207,7 @@ public static class SteamAchievementsTest{
     };
 
     // World 2 still lacks "2.4", so BONUS_AREA_2 must not appear yet.
-    SteamAchievements.GetAchievements(new(){
+    var earned = SteamAchievements.GetAchievements(new(){
         historyByLevel = new(){
           {"1.1",new PH{firstCompletion=1,shardsCollected=new()}},
           {"1.2",new PH{firstCompletion=1,shardsCollected=new()}},
@@ -201,6 +216,7 @@ public static class SteamAchievementsTest{
         },
         logsReadByHandle = new()
     }, WorldListFixture(), LogsFixture());
+    AssertAchievements(achievements, earned);
 
     achievements = new(){
       "AREA_COMPLETE_1",
@@ -211,7 +227,7 @@ public static class SteamAchievementsTest{
 
     // Adding "2.4" finishes every bonus level of world 2, which adds BONUS_AREA_2 even though
     // "2.2" and AREA_COMPLETE_2 are still missing.
-    SteamAchievements.GetAchievements(new(){
+    earned = SteamAchievements.GetAchievements(new(){
         historyByLevel = new(){
           {"1.1",new PH{firstCompletion=1,shardsCollected=new()}},
           {"1.2",new PH{firstCompletion=1,shardsCollected=new()}},
@@ -221,6 +237,7 @@ public static class SteamAchievementsTest{
         },
         logsReadByHandle = new()
     }, WorldListFixture(), LogsFixture());
+    AssertAchievements(achievements, earned);
   }
 
   /// <summary>
@@ -262,14 +279,15 @@ public static class SteamAchievementsTest{
       "ALL_LEVELS_NOHIT"
     };
 
-    SteamAchievements.GetAchievements(session, WorldListFixture(), LogsFixture());
+    var earned = SteamAchievements.GetAchievements(session, WorldListFixture(), LogsFixture());
+    AssertAchievements(achievements, earned);
 
     // The history is a struct, so it is copied, edited and stored back. Raising minHits on one
     // level to 1 should drop only ALL_LEVELS_NOHIT.
     PH history = session.historyByLevel["2.1"];
     history.minHits = 1;
     session.historyByLevel["2.1"] = history;
-    SteamAchievements.GetAchievements(session, WorldListFixture(), LogsFixture());
+    earned = SteamAchievements.GetAchievements(session, WorldListFixture(), LogsFixture());
 
     achievements = new(){
       "AREA_COMPLETE_1",
@@ -283,6 +301,7 @@ public static class SteamAchievementsTest{
       "BONUS_AREA_4",
       "ALL_LEVELS_COMPLETE"
     };
+    AssertAchievements(achievements, earned);
   }
 
   public static void TestShardsBasic(){
@@ -298,7 +317,7 @@ public static class SteamAchievementsTest{
 
     // 5 of 16 shards, with world 1's one shard complete. That reaches SHARDS_P25 (at least 4) but
     // not 50%.
-    SteamAchievements.GetAchievements(new(){
+    var earned = SteamAchievements.GetAchievements(new(){
         historyByLevel = new(){
           {"1.1",new PH{firstCompletion=1,shardsCollected=new()}},
           {"1.2",new PH{firstCompletion=1,shardsCollected=new(){"shard1"}}},
@@ -308,6 +327,7 @@ public static class SteamAchievementsTest{
         },
         logsReadByHandle = new()
     }, WorldListFixture(), LogsFixture());
+    AssertAchievements(achievements, earned);
   }
 
   public static void TestShardsP50(){
@@ -323,7 +343,7 @@ public static class SteamAchievementsTest{
     };
 
     // 8 of 16 shards is exactly half, so SHARDS_P50 needs a check that includes 50%.
-    SteamAchievements.GetAchievements(new(){
+    var earned = SteamAchievements.GetAchievements(new(){
         historyByLevel = new(){
           {"1.1",new PH{firstCompletion=1,shardsCollected=new()}},
           {"1.2",new PH{firstCompletion=1,shardsCollected=new(){"shard1"}}},
@@ -335,6 +355,7 @@ public static class SteamAchievementsTest{
         },
         logsReadByHandle = new()
     }, WorldListFixture(), LogsFixture());
+    AssertAchievements(achievements, earned);
   }
 
   public static void TestShardsP100(){
@@ -358,7 +379,7 @@ public static class SteamAchievementsTest{
 
     // All 16 shards, but "3.2", "3.5" and "4.1" are unplayed. Shards per area are expected even
     // where the area is not complete.
-    SteamAchievements.GetAchievements(new(){
+    var earned = SteamAchievements.GetAchievements(new(){
         historyByLevel = new(){
           {"1.1",new PH{firstCompletion=1,shardsCollected=new()}},
           {"1.2",new PH{firstCompletion=1,shardsCollected=new(){"shard1"}}},
@@ -374,6 +395,7 @@ public static class SteamAchievementsTest{
         },
         logsReadByHandle = new()
     }, WorldListFixture(), LogsFixture());
+    AssertAchievements(achievements, earned);
   }
 
   /// <summary>
@@ -394,44 +416,50 @@ public static class SteamAchievementsTest{
     WorldList worldList = WorldListFixture();
     ILogContainer logs = LogsFixture();
 
-    SteamAchievements.GetAchievements(new(){
+    var earned = SteamAchievements.GetAchievements(new(){
         historyByLevel = new(),
         logsReadByHandle = handles
     }, worldList, logs);
+    AssertAchievements(new List<string>{"LOGS_BECKETT"}, earned);
 
-    SteamAchievements.GetAchievements(new(){
+    earned = SteamAchievements.GetAchievements(new(){
         historyByLevel = new(),
         logsReadByHandle = utrien
     }, worldList, logs);
+    AssertAchievements(new List<string>{"LOGS_UTRIEN"}, earned);
 
-    SteamAchievements.GetAchievements(new(){
+    earned = SteamAchievements.GetAchievements(new(){
         historyByLevel = new(),
         logsReadByHandle = tarsk
     }, worldList, logs);
+    AssertAchievements(new List<string>{"LOGS_SKWAK"}, earned);
 
     List<string> theRestOfTarsk = new(tarsk);
     // Dropping "skwak-tarsk-01" leaves the tarsk character with no read log, while skwak-ad and
     // skwak-top stay complete.
     theRestOfTarsk.RemoveAt(0);
-    SteamAchievements.GetAchievements(new(){
+    earned = SteamAchievements.GetAchievements(new(){
         historyByLevel = new(),
         logsReadByHandle = theRestOfTarsk
     }, worldList, logs);
+    AssertAchievements(new List<string>(), earned);
 
     // Every fixture log is read.
     List<string> fullCharacters = handles.Union(utrien).Union(tarsk).Union(baasActivists).ToList();
-    SteamAchievements.GetAchievements(new(){
+    earned = SteamAchievements.GetAchievements(new(){
         historyByLevel = new(),
         logsReadByHandle = fullCharacters
     }, worldList, logs);
+    AssertAchievements(new List<string>{"LOGS_BECKETT","LOGS_UTRIEN","LOGS_SKWAK","LOGS_ALL"}, earned);
 
     List<string> halfCharacters = handles.Union(utrien).Union(tarsk).ToList();
     // Only one of the last two logs is added, so their characters stay partly or wholly unread.
     halfCharacters.Add(baasActivists[0]);
-    SteamAchievements.GetAchievements(new(){
+    earned = SteamAchievements.GetAchievements(new(){
         historyByLevel = new(),
         logsReadByHandle = halfCharacters
     }, worldList, logs);
+    AssertAchievements(new List<string>{"LOGS_BECKETT","LOGS_UTRIEN","LOGS_SKWAK"}, earned);
   }
 
 }
