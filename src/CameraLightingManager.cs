@@ -43,6 +43,8 @@ public class CameraLightingManager : MonoBehaviourSingleton<CameraLightingManage
     /// </summary>
     private void OnBeginCameraRendering(ScriptableRenderContext context, Camera camera)
     {
+        // Cameras destroyed since they were added are dropped before any is touched.
+        cameras.RemoveAll(c => c == null);
         if (!Application.isPlaying)
         {
             HandleSceneViewLighting();
@@ -90,8 +92,8 @@ public class CameraLightingManager : MonoBehaviourSingleton<CameraLightingManage
         switch (lightingMode)
         {
             case SceneLightingMode.Scene: sceneLighting.enableSceneLights(); break;
-            case SceneLightingMode.LeftWorld: leftCamera.ShowLightsForCamera(); break;
-            case SceneLightingMode.RightWorld: rightCamera.ShowLightsForCamera(); break;
+            case SceneLightingMode.LeftWorld: if (leftCamera != null) leftCamera.ShowLightsForCamera(); break;
+            case SceneLightingMode.RightWorld: if (rightCamera != null) rightCamera.ShowLightsForCamera(); break;
         }
     }
 }

@@ -57,7 +57,7 @@ public class MonoBehaviourPersistentSingleton<T> : MonoBehaviour where T : MonoB
     }
 
     /// <summary>
-    /// Duplicates are destroyed here; the kept instance is cached only later, by Get or TryGet.
+    /// Duplicates are destroyed here; the first instance is cached here, so a later copy finds it.
     /// </summary>
     protected virtual void Awake()
     {
@@ -67,6 +67,7 @@ public class MonoBehaviourPersistentSingleton<T> : MonoBehaviour where T : MonoB
         }
         else
         {
+            _instance = (T)this;
             DontDestroyOnLoad(gameObject);
         }
     }

@@ -55,6 +55,8 @@ public class MusicManager : MonoBehaviourPersistentSingleton<MusicManager> {
 
     public void PlayDual(AudioClip clipA, AudioClip clipB, WorldHalf startHalf) {
         sourceSolo.Stop();
+        // A crossfade still running from SwapDual would otherwise carry on over the new tracks.
+        _swapDualLerp = null;
         sourceDualA.clip = clipA;
         sourceDualB.clip = clipB;
         _currentWorldHalf = startHalf;

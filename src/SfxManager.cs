@@ -185,7 +185,10 @@ public class SfxManager : MonoBehaviourPersistentSingleton<SfxManager> {
         // persist.
         binding.volumeScale *= scale;
         _loopInstances[loopHandle] = binding;
-        loopSources[binding.sourceIndex].volume = binding.clipVolume * binding.volumeScale;
+        // During a warmup the main source stays silent; UpdateLoopWarmup applies the new scale.
+        if (binding.warmup == null || Time.time - binding.startTime >= binding.warmup.Value.duration) {
+            loopSources[binding.sourceIndex].volume = binding.clipVolume * binding.volumeScale;
+        }
     }
 
     public void SetMixScale(float scale) {

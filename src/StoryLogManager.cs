@@ -64,10 +64,9 @@ public class StoryLogManager : MonoBehaviour, ILogContainer {
   }
 
   public string[] GetLevelLogHandles(string sequenceString) {
-    // A prefix match, so a sequence string that begins another one also picks up that sequence's
-    // entries.
+    // A prefix match on the sequence and its separator, so "1.1" does not pick up "1.10-01".
     return _entriesByLocation
-      .Where(kv => kv.Key.StartsWith(sequenceString))
+      .Where(kv => kv.Key.StartsWith(sequenceString + "-"))
       .Select(kv => kv.Value.handle)
       .ToArray();
   }

@@ -452,7 +452,7 @@ public static partial class Util {
     // HACK - this is roughly-speaking the virtual memory use of the process. It is in no way holistic or normalized, but it does
     // seem to click upward with time.
     public static long GetMemoryUseBytes() {
-        var proc = System.Diagnostics.Process.GetCurrentProcess();
+        using var proc = System.Diagnostics.Process.GetCurrentProcess();
         proc.Refresh();
         return proc.VirtualMemorySize64;
     }

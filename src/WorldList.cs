@@ -162,9 +162,14 @@ public class WorldList : ScriptableObject
       }
 
       int nextWorldIndex = fromWorld.Value + 1;
+      // Worlds holding only unlockable levels are skipped.
+      while (nextWorldIndex < worlds.Length && _regularLevelsByWorld[nextWorldIndex].Count == 0)
+      {
+        nextWorldIndex++;
+      }
       if (nextWorldIndex < worlds.Length)
       {
-        // next level is the first regular level of the next world
+        // next level is the first regular level of the next world that has one
         return _regularLevelsByWorld[nextWorldIndex][0].sceneRef;
       }
 

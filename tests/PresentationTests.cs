@@ -73,6 +73,16 @@ public class PresentationTests : GameTest
     }
 
     [Fact]
+    public void PersistentSoundPlayerIsMadeOnce()
+    {
+        var prefab = Resources.Load<GameObject>("Prefabs/SfxPlayer");
+        Assert.True(MonoBehaviourPersistentSingleton<SfxManager>.InitWithPrefab(prefab));
+        Assert.False(MonoBehaviourPersistentSingleton<SfxManager>.InitWithPrefab(prefab));
+        Engine.Run(1);
+        Assert.Single(Object.FindObjectsOfType<SfxManager>());
+    }
+
+    [Fact]
     public void MusicFollowsThePlayersWorldHalf()
     {
         LevelKit.OnLevelLoad(Level1, new[] { "E." }, new[] { ".." });

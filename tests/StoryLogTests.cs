@@ -107,6 +107,13 @@ public class StoryLogTests : GameTest
     }
 
     [Fact]
+    public void LevelLogsAreThoseOfItsOwnSequenceOnly()
+    {
+        File.WriteAllText(Path.Combine(OverlayDir, "storyLog.json"), "{'1.1-01': {'handle': 'a'}, '1.10-01': {'handle': 'b'}}");
+        Assert.Equal(new[] { "a" }, StoryLogManager.Get().GetLevelLogHandles("1.1"));
+    }
+
+    [Fact]
     public void CancelClosesTheEntryEarly()
     {
         LevelKit.PlayFromTitle(Level1);
