@@ -167,13 +167,13 @@ public class Damager : MonoBehaviour
         }
 
         // A source with its own health is killed through TakeDamage so its death sound and effect
-        // play.
+        // play; it is destroyed even when its Damageable refuses or keeps the hit.
         if(!destroyOnHit) { return true; }
         
         var sourceDamageable = gameObject.GetComponent<Damageable>();
         // Deals exactly the remaining health, bringing it to zero.
         if(sourceDamageable != null) { sourceDamageable.TakeDamage(sourceDamageable.currentHealth); }
-        else { Destroy(gameObject); }
+        Destroy(gameObject);
 
         return true;
     }

@@ -284,11 +284,11 @@ public static class GridMotion
                 // moves to the cell beneath and is checked next frame.
                 if (nextY <= floorHeight)
                 {
-                    pos.subY = floorHeight.Value;
-                    nextMode = Mode.Grounded;
                     // On landing the player is pushed out of the margins, so grounded movement
-                    // always starts from inside them.
+                    // always starts from inside them; the height is taken where it ends up.
                     pos.subXZ = ClampToCellWithMargin(pos.subXZ, MarginSize);
+                    pos.subY = GetFloorHeight(pos.cell, pos.subXZ, tdb).Value;
+                    nextMode = Mode.Grounded;
 
                     onFallLand?.Invoke();
                     return;

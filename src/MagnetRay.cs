@@ -44,7 +44,7 @@ public class MagnetRay : MonoBehaviour {
 				var midpoint = target - start;
 				midpoint.Normalize();
 				midpoint = Jitter(midpoint);
-				midpoint *= Random.Range(segmentLength, segmentLength * segmentVariation);
+				midpoint *= Random.Range(segmentLength * (1f - segmentVariation), segmentLength * (1f + segmentVariation));
 				midpoint += start;
 
 				pointList.Add(midpoint);

@@ -127,8 +127,8 @@ public static class MathUtil {
             Vector2 horzIntersect2 = new Vector2(horzBound, tile.y + 1);
             // If the segment crosses the tile's exit edge on the x side, step horizontally;
             // otherwise step vertically. An exact corner crossing therefore takes the x step
-            // first.
-            if (SegmentSegmentIntersection(src, dst, horzIntersect1, horzIntersect2)) {
+            // first. A vertical segment never steps x, even when it lies on the edge itself.
+            if (delta.x != 0 && SegmentSegmentIntersection(src, dst, horzIntersect1, horzIntersect2)) {
                 tile.x += horzStep;
             } else {
                 tile.y += vertStep;

@@ -52,8 +52,10 @@ public class PlayerAimIndicator : MonoBehaviour
     private void OnDisable()
     {
         // Loops would otherwise keep playing while the indicator is disabled, since only
-        // Invisible's enter step stops them.
+        // Invisible's enter step stops them. Going back to Invisible lets a charge that is still
+        // held start its loops again once re-enabled.
         SilenceAllSfxLoops();
+        _nextState = State.Invisible;
     }
 
     // Update is called once per frame
@@ -175,7 +177,7 @@ public class PlayerAimIndicator : MonoBehaviour
     private void UpdateLaserSight()
     {
         // Beam length when the ray hits nothing within 100 units.
-        float wallHitDist = 10f;
+        float wallHitDist = 100f;
         float shotOriginY = player.GetShotOrigin().y;
         // Cast from the indicator's horizontal position at the shot height so the beam lines up
         // with where shots leave.
@@ -186,8 +188,8 @@ public class PlayerAimIndicator : MonoBehaviour
         if (Physics.Raycast(ray, out var hit, 100, mask))
         {
             // Move back a little bit to make the beam end slightly short, so it looks like the player isn't
-            // actually facing the wall
-            wallHitDist = hit.distance - 0.5f;
+            // actually facing the wall; never below zero, which would flip the beam
+            wallHitDist = Mathf.Max(hit.distance - 0.5f, 0f);
         }
 
         Vector3 laserScale = laserSight.transform.localScale;

@@ -48,8 +48,8 @@ public class TerrainBlock : MonoBehaviour {
         }
 
         // Movable and Openable blocks carve the navmesh, while Static blocks are left to the baked
-        // mesh.
-        if (presence != Presence.Static) {
+        // mesh. The obstacle and the mover are added on the first enable only.
+        if (presence != Presence.Static && navMeshObstacle == null) {
             navMeshObstacle = gameObject.AddComponent<NavMeshObstacle>();
             navMeshObstacle.shape = NavMeshObstacleShape.Box;
             navMeshObstacle.size = Vector3.one;
@@ -62,7 +62,7 @@ public class TerrainBlock : MonoBehaviour {
             // how long the object must remain in place after moving before the navmesh is updated
             navMeshObstacle.carvingTimeToStationary = 0.2f;
         }
-        if (presence == Presence.Movable) {
+        if (presence == Presence.Movable && GetComponent<MovableTerrainBlock>() == null) {
             gameObject.AddComponent<MovableTerrainBlock>();
         }
     }
@@ -106,7 +106,10 @@ public class TerrainBlock : MonoBehaviour {
             // occurs on game quit
             return;
         }
-        _terrainDb[CellPos()] = null;
+        // A block that already left the grid must not remove another block now in its cell.
+        if (_terrainDb[CellPos()] == this) {
+            _terrainDb[CellPos()] = null;
+        }
     }
 
     public Dir.Flag GetDir() {

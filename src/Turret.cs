@@ -79,6 +79,8 @@ public class Turret: MonoBehaviour
                     break;
                 case State.Aggro:
                     SetGlowMaterial(aggroMaterial);
+                    // The aggro timeout counts from entering Aggro, not from an earlier sighting.
+                    _lastTargetSeenTime = Time.time;
                     break;
             }
         }

@@ -42,9 +42,9 @@ public static partial class VecUtil {
     }
 
     public static bool ApproximatelyEquals(this Vector3 a, Vector3 b) {
-        // The tolerance is Epsilon squared, so in practice only near-identical vectors pass. This
-        // differs from the dot-based overload in MathUtil.
-        return (a - b).sqrMagnitude <= Mathf.Epsilon * Mathf.Epsilon;
+        // The tolerance is 1e-5 on the distance, as for Unity's Vector3 ==, so vectors that differ
+        // only by rounding pass. This differs from the dot-based overload in MathUtil.
+        return (a - b).sqrMagnitude <= 1e-5f * 1e-5f;
     }
 
     public static bool SameDirAs(this Vector3 a, Vector3 b, float epsilon = 0.01f) {

@@ -10,8 +10,8 @@ public class WallRandomizer : MonoBehaviour
         // Random.Range with int arguments excludes the upper bound, so every mesh in the list can
         // be picked; an empty list throws here.
         var meshIndex = UnityEngine.Random.Range(0, this.wallMeshes.Count);
-        // Range(0, 3) gives 0, 1 or 2, so the rotation is 360, 270 or 180 degrees and never 90.
-        var rotation = 360 - 90 * UnityEngine.Random.Range(0, 3);
+        // Range(0, 4) gives 0 to 3, so the rotation is 360, 270, 180 or 90 degrees.
+        var rotation = 360 - 90 * UnityEngine.Random.Range(0, 4);
 
         var meshFilter = GetComponent<MeshFilter>();
         meshFilter.mesh = wallMeshes[meshIndex];

@@ -27,9 +27,7 @@ public class WaterMesh : MonoBehaviour
         {
             for (int z = 0; z <= waterGridSize; z++)
             {
-                // Every vertex is shifted by -1 on x and z, so the grid sits off centre by one
-                // unit.
-                vertices.Add(position + new Vector3(blockSize * x - 1, 0, blockSize * z - 1));
+                vertices.Add(position + new Vector3(blockSize * x, 0, blockSize * z));
                 normals.Add(Vector3.up);
                 // A waterGridSize of zero divides by zero here.
                 uvs.Add(new Vector2((float)x / waterGridSize, (float)z / waterGridSize));

@@ -74,6 +74,22 @@ public class PushingTests : GameTest
     }
 
     [Fact]
+    public void BlockDisabledAndEnabledAgainKeepsOneMoverAndIsPushed()
+    {
+        Play(new[] { "E.." }, A(1, 0));
+        block.gameObject.SetActive(false);
+        block.gameObject.SetActive(true);
+        Engine.Run(2);
+        GrabAndPushEast();
+
+        Assert.Single(block.GetComponentsInChildren<MovableTerrainBlock>());
+        Assert.Single(block.GetComponentsInChildren<UnityEngine.AI.NavMeshObstacle>());
+        Assert.Equal(A(2, 0), block.transform.position.ToCell3());
+        Assert.Same(block.GetComponent<TerrainBlock>(), TerrainDb.Get()[A(2, 0)]);
+        AssertNoErrors();
+    }
+
+    [Fact]
     public void BlockPushedIntoAGapFallsAndLandsOneLevelDown()
     {
         Play(new[] { "E._" }, A(1, 0));

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -47,6 +48,20 @@ public class UtilityTests : GameTest
         sampler.Sample(0.1f);
         sampler.Sample(0.3f);
         Assert.Equal(0.2f, sampler.Mean(), 4);
+    }
+
+    [Fact]
+    public void SegmentTilesFollowAVerticalSegmentOnAGridLine()
+    {
+        var tiles = MathUtil.SegmentTiles(new Vector2(2, 0.5f), new Vector2(2, 3.5f)).Take(10);
+        Assert.Equal(new[] { new Vector2Int(2, 0), new Vector2Int(2, 1), new Vector2Int(2, 2), new Vector2Int(2, 3) }, tiles);
+    }
+
+    [Fact]
+    public void VectorsThatDifferByRoundingAreApproximatelyEqual()
+    {
+        Assert.True(VecUtil.ApproximatelyEquals(Quaternion.Euler(0, 90, 0) * Vector3.forward, Vector3.right));
+        Assert.False(VecUtil.ApproximatelyEquals(new Vector3(1.01f, 0, 0), Vector3.right));
     }
 
     [Fact]
