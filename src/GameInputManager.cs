@@ -457,13 +457,14 @@ public class GameInputManager : MonoBehaviour
         }
         
         // if enough time has passed since the last input, then accept the input
-        if (Time.time - _lastInputTime > _debounceTime - Mathf.Min(0.15f, 0.02f*_sequentialInputs))
+        // Unscaled time, so a held direction repeats in menus shown while the game is paused.
+        if (Time.unscaledTime - _lastInputTime > _debounceTime - Mathf.Min(0.15f, 0.02f*_sequentialInputs))
         {
             foreach (var (listener, dict) in _subscriptions.ToArray())
                 dict.onNavigate?.Invoke(listener, new object[]{v});
 
             _sequentialInputs++;
-            _lastInputTime = Time.time;
+            _lastInputTime = Time.unscaledTime;
         }
     }
     private void OnScrollWheel(InputValue v)

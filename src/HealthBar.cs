@@ -72,9 +72,13 @@ public class HealthBar : MonoBehaviour
         if (_playerHealth.currentHealth < _currentHealth)
         {
             _currentHealth = _playerHealth.currentHealth;
-            // The new health value is the index of the segment just lost; dropping from 3 to 2
-            // empties segment 2 and bumps segment 1.
-            _healthBars[_currentHealth].UpdateBar01(0);
+            // Every segment from the new health value up is emptied, so a loss of several points
+            // in one frame empties them all; dropping from 3 to 2 empties segment 2 and bumps
+            // segment 1.
+            for (int i = _currentHealth; i < _healthBars.Count; i++)
+            {
+                _healthBars[i].UpdateBar01(0);
+            }
 
             if (_currentHealth > 0)
             {
@@ -107,6 +111,11 @@ public class HealthBar : MonoBehaviour
         {
             var bar = Instantiate(healthBarPrefab, segmentContainer);
             bar.Bump();
+            // Segments for health already lost start empty.
+            if (i >= _currentHealth)
+            {
+                bar.UpdateBar01(0);
+            }
             _healthBars.Add(bar);
         }
 

@@ -29,9 +29,9 @@ public struct InputTextData
     {
         // A null default becomes empty so the tag replacement below never runs on null.
         var textSrc = @default ?? "";
-        // The gamepad text is used only when a gamepad type is known and the text has something
-        // other than whitespace; otherwise the default text serves both schemes.
-        if (gpType != null && !string.IsNullOrWhiteSpace(gamepadSpecific))
+        // The gamepad text is used only in the gamepad scheme with a known gamepad type, when the
+        // text has something other than whitespace; otherwise the default text serves both schemes.
+        if (scheme == GameInput.Scheme.Gamepad && gpType != null && !string.IsNullOrWhiteSpace(gamepadSpecific))
         {
             textSrc = gamepadSpecific;
         }

@@ -77,7 +77,8 @@ public class LevelSelectButton : MonoBehaviour
         if (!_selected)
         {
             bgColor = Color.clear;
-            textColor = _worldColor;
+            // Unselectable levels keep the colour ApplyStatus gave them.
+            textColor = _status == Status.Unselectable ? unselectableTextColor : _worldColor;
         }
         else
         {

@@ -415,7 +415,8 @@ public class LevelSelectMenu : MonoBehaviourSingleton<LevelSelectMenu>
 
         var input = v.Get<Vector2>();
 
-        float direction = Mathf.Sign(input.y);
+        // Zero for a scroll with no vertical part, which moves nothing.
+        float direction = Math.Sign(input.y);
 
         // "one level at a time" scrolling
         float normalizedScrollSize = 1f / _buttons.Count;

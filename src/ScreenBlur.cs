@@ -18,13 +18,18 @@ public class ScreenBlur : MonoBehaviour
         this.blurEffect = blur;
     }
 
+    /// <summary>
+    /// Blur and Unblur each stop a fade still running from the other, so the last call wins.
+    /// </summary>
     public void Blur()
     {
+        StopAllCoroutines();
         StartCoroutine(_blurScreen(blurDuration));
     }
 
     public void Unblur()
     {
+        StopAllCoroutines();
         StartCoroutine(_unblurScreen(blurDuration));
     }
 

@@ -132,8 +132,8 @@ public class SettingsMenuWithConfirm : MonoBehaviourSingleton<SettingsMenuWithCo
               throw new Exception($"items list does not contain {_focusedItem}");
             }
             // Positive y means up, which moves to the previous item. Both directions wrap, so up
-            // on the first item focuses the last one.
-            var sign = Mathf.Sign(navigateInput.y);
+            // on the first item focuses the last one. A zero y (left or right) moves nothing.
+            var sign = Math.Sign(navigateInput.y);
             if (sign > 0) {
               SfxManager.Get().Play("sfxUIButtonSelect");
               if (focusedIndex == 0) {

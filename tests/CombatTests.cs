@@ -106,6 +106,23 @@ public class CombatTests : GameTest
     }
 
     [Fact]
+    public void HealthBarShowsEveryLostPoint()
+    {
+        LevelKit.OnLevelLoad(Level1, new[] { "E..." });
+        LevelKit.PlayFromTitle(Level1);
+        float[] Bars() => LevelKit.Current.hud.GetComponentsInChildren<MMProgressBar>().Select(b => b.BarTarget).ToArray();
+
+        var health = Player.Get().GetComponent<Damageable>();
+        health.TakeDamage(2);   // two points in one frame
+        Engine.Run(2);
+        Assert.Equal(new[] { 1f, 0f, 0f }, Bars());
+
+        HealthBar.Get().UpdateHealthDisplay();   // rebuilt below max health
+        Engine.Run(2);
+        Assert.Equal(new[] { 1f, 0f, 0f }, Bars());
+    }
+
+    [Fact]
     public void DeathFailsTheLevelAndReplayRestartsIt()
     {
         LevelKit.OnLevelLoad(Level1, new[] { "E..." }, extra: lv =>

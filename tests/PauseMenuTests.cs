@@ -59,8 +59,8 @@ public class PauseMenuTests : GameTest
     }
 
     /// <summary>
-    /// Plays a moment first (GameInputManager takes navigation only after 0.3 s of game time, which the pause
-    /// freezes), then pauses by input.
+    /// Plays a moment first (GameInputManager takes navigation only 0.3 s after the last accepted one, counted from
+    /// the clock's start), then pauses by input.
     /// </summary>
     static void Pause()
     {
@@ -100,6 +100,17 @@ public class PauseMenuTests : GameTest
         Assert.Equal(1f, Time.timeScale);
         Assert.False(GameUI.Get().pauseMenu.activeSelf);
         Assert.Equal(1f, HudAlpha);
+
+        // Paused again while the resume's unblur still fades: the blur shows to its end.
+        var blur = GameUI.Get().GetScreenBlur();
+        (blur.blurAmount, blur.blurDuration) = (1f, 1f);
+        Pause();
+        Tap("Submit");
+        Pause();
+        Engine.Run(100);
+        blur.globalVolume.profile.TryGet<SCPE.Blur>(out var effect);
+        Assert.True(effect.amount.overrideState);
+        Assert.Equal(1f, effect.amount.value);
         AssertNoErrors();
     }
 

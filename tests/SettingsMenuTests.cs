@@ -73,6 +73,7 @@ public class SettingsMenuTests : GameTest
     public void ConfirmedMusicVolumeIsAppliedAndSavedOnCloseToTitle()
     {
         OpenSettingsFromTitle();
+        Navigate(1, 0);    // sideways: stays on Resolution
         Navigate(0, -1);   // Resolution -> Graphics quality
         Navigate(0, -1);   // -> Music volume
         Tap("Submit");     // edit

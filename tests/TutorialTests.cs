@@ -98,6 +98,10 @@ public class TutorialTests : GameTest
         InputTest.UseScheme("Gamepad");
         Engine.Run(2);
         Assert.Equal("<sprite=\"Xbox-Filled\" name=\"Button-South\">", prompt.buttonPrompt.text);
+
+        // A pad's type given with the mouse scheme still gives the mouse text and icons.
+        var hint = new InputTextData { @default = "Press <Interact>", gamepadSpecific = "Hold <Interact>" };
+        Assert.Equal("Press <sprite=\"Mouse\" name=\"LeftClick\">", hint.ToTMPString(GameInput.Scheme.MouseKb, GameInput.GamepadType.XBox));
         AssertNoErrors();
     }
 }

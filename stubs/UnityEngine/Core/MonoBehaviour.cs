@@ -33,6 +33,8 @@ namespace UnityEngine
                 { owner = this, method = methodName, due = Time.timeD + time, frame = Time.frameCount + 1 });
         }
 
+        public void StopAllCoroutines() => StopAllCoroutinesInternal();
+
         internal void StopAllCoroutinesInternal()
         {
             foreach (var co in coroutines) co.done = true;
