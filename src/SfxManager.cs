@@ -88,8 +88,7 @@ public class SfxManager : MonoBehaviourPersistentSingleton<SfxManager> {
     void UpdateLoopWarmup() {
         float time = Time.time;
         // Instances are structs, so this only reads them; nothing written back here.
-        foreach (var instance in _loopInstances.Values) {
-            var i = instance;
+        foreach (var i in _loopInstances.Values) {
             if (i.warmup == null) {
                 continue;
             }
