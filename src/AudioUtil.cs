@@ -14,7 +14,7 @@ public static class AudioUtil {
         }
 
         // The cap keeps the output from rising above 0 dB.
-        max = Mathf.Min(max, 0f);
+        max = Mathf.Min(max, MaxAttenuation);
         return Mathf.Lerp(min, max, t);
     }
 }
