@@ -16,7 +16,7 @@ public static class StringUtil {
             return src;
         }
         // Removes only one trailing occurrence of the suffix.
-        return src[..(src.Length - suffix.Length - 0)];
+        return src[..(src.Length - suffix.Length)];
     }
 
     public static string ReplacePrefix(this string src, string prefix, string replacement) {
@@ -30,7 +30,7 @@ public static class StringUtil {
         if (!src.EndsWith(suffix)) {
             return src;
         }
-        return src[..(src.Length - suffix.Length - 0)] + replacement;
+        return src[..(src.Length - suffix.Length)] + replacement;
     }
 
     public static string Capitalize(this string src) {
