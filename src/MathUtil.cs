@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Angle constants in radians; Pi_1_4 is pi/4, Pi_1_2 is pi/2, Pi_3_2 is 3pi/2 and Pi_2 is 2pi.
+/// Angle constants in radians; Pi_1_4 is pi/4, Pi_1_2 is pi/2, Pi_3_2 is 3pi/2 and TwoPi is 2pi.
 /// </summary>
 public static class MathUtil {
     public const float Root2 = 1.41421356237f;
@@ -11,8 +11,7 @@ public static class MathUtil {
     public const float Pi_1_4 = 0.7853981634f;
     public const float Pi_1_2 = 1.5707963267949f;
     public const float Pi_3_2 = 4.71238898038469f;
-    public const float Pi_2 = 6.28318530717959f;
-    public const float TwoPi = Pi_2;
+    public const float TwoPi = 6.28318530717959f;
 
     /// <summary>
     /// The range is centered on pivot and closed at both ends, so pivot 10 with range 4 accepts
@@ -141,11 +140,11 @@ public static class MathUtil {
     public static float NormalizeRad(float rad) {
         // C# % keeps the sign of the dividend, so the result is in (-2pi, 2pi) and one correction
         // brings it into range.
-        rad %= Pi_2;
+        rad %= TwoPi;
         if (rad < -Pi) {
-            rad += Pi_2;
+            rad += TwoPi;
         } else if (rad >= Pi) {
-            rad -= Pi_2;
+            rad -= TwoPi;
         }
         return rad;
     }
@@ -248,10 +247,10 @@ public static class MathUtil {
         leftRad = NormalizeRad(leftRad);
         rightRad = NormalizeRad(rightRad);
         if (rightRad < leftRad) {
-            rightRad += Pi_2;
+            rightRad += TwoPi;
         }
         if (angleRad < leftRad) {
-            angleRad += Pi_2;
+            angleRad += TwoPi;
         }
         return (leftRad <= angleRad && angleRad <= rightRad);
     }
@@ -264,7 +263,7 @@ public static class MathUtil {
         left = NormalizeRad(left);
         right = NormalizeRad(right);
         if (right < left) {
-            right += Pi_2;
+            right += TwoPi;
         }
         return right - left;
     }
@@ -274,10 +273,10 @@ public static class MathUtil {
         right = NormalizeRad(right);
         v = NormalizeRad(v);
         if (right < left) {
-            right += Pi_2;
+            right += TwoPi;
         }
         if (v < left) {
-            v += Pi_2;
+            v += TwoPi;
         }
         return Mathf.InverseLerp(left, right, v);
     }
@@ -286,7 +285,7 @@ public static class MathUtil {
         left = NormalizeRad(left);
         right = NormalizeRad(right);
         if (right < left) {
-            right += Pi_2;
+            right += TwoPi;
         }
         return NormalizeRad(Mathf.Lerp(left, right, t));
     }
