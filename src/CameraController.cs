@@ -477,7 +477,7 @@ public class CameraController : MonoBehaviourSingleton<CameraController>
 
     public float WorldspaceDirToScreenspaceAngle(Vector3 dir, WorldHalf camera)
     {
-        Camera cameraObj = camera == WorldHalf.A ? _worldACamera : _worldBCamera;
+        Camera cameraObj = camera == WorldHalf.Left ? _worldACamera : _worldBCamera;
         // Projects the world origin and dir as points, so the result depends on where the origin
         // sits in this camera's view, not only on dir.
         Vector3 originSS = cameraObj.WorldToScreenPoint(Vector3.zero);

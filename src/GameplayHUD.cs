@@ -116,7 +116,7 @@ public class GameplayHUD : MonoBehaviourSingleton<GameplayHUD>
         _tutorialActiveText = tmpText;
         _tutorialActiveWorldHalf = worldHalf;
 
-        if (_tutorialActiveWorldHalf == WorldHalf.A)
+        if (_tutorialActiveWorldHalf == WorldHalf.Left)
         {
             // The token identifies this request, so a later clear removes only this text and not
             // one shown since.

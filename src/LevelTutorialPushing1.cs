@@ -39,7 +39,7 @@ public class LevelTutorialPushing1 : MonoBehaviour
             // grabbing wins over standing next to the block.
             if (bridge1.Contains(pushable1.transform.position))
             {
-                _hud.RequestTutorialText("You can walk on top of pushable blocks", WorldHalf.A);
+                _hud.RequestTutorialText("You can walk on top of pushable blocks", WorldHalf.Left);
             }
             else if (player.IsGrabbing())
             {
@@ -47,7 +47,7 @@ public class LevelTutorialPushing1 : MonoBehaviour
                 {
                     @default = "<MoveUp><MoveLeft><MoveDown><MoveRight> Push",
                     gamepadSpecific = "<Move> Push"
-                }, WorldHalf.A);
+                }, WorldHalf.Left);
             }
             else
             {
@@ -66,11 +66,11 @@ public class LevelTutorialPushing1 : MonoBehaviour
                     _hud.RequestTutorialText(new InputTextData
                     {
                         @default = "Use <Interact> to grab a block"
-                    }, WorldHalf.A);
+                    }, WorldHalf.Left);
                 }
                 else
                 {
-                    _hud.RequestTutorialText("Some blocks can be pushed", WorldHalf.A);
+                    _hud.RequestTutorialText("Some blocks can be pushed", WorldHalf.Left);
                 }
             }
         }
@@ -96,7 +96,7 @@ public class LevelTutorialPushing1 : MonoBehaviour
             }
             else
             {
-                _hud.RequestTutorialText("Create a path to the exit", WorldHalf.B);
+                _hud.RequestTutorialText("Create a path to the exit", WorldHalf.Right);
             }
         }
     }

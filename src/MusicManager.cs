@@ -64,7 +64,7 @@ public class MusicManager : MonoBehaviourPersistentSingleton<MusicManager> {
         float vB = GetVolume(clipB);
         // Both dual tracks start together so they stay in sync; only the silent one's volume is
         // zero.
-        if (_currentWorldHalf == WorldHalf.Outer) {
+        if (_currentWorldHalf == WorldHalf.Left) {
             sourceDualA.volume = vA;
             sourceDualB.volume = 0f;
         }
@@ -77,9 +77,9 @@ public class MusicManager : MonoBehaviourPersistentSingleton<MusicManager> {
     }
 
     public void SwapDual() {
-        _currentWorldHalf = _currentWorldHalf == WorldHalf.Outer
-            ? WorldHalf.Inner
-            : WorldHalf.Outer;
+        _currentWorldHalf = _currentWorldHalf == WorldHalf.Left
+            ? WorldHalf.Right
+            : WorldHalf.Left;
         // Reversing mid-fade restarts from the mirrored point, e.g. a fade at 0.3 continues from
         // 0.7 so the volumes do not jump.
         _swapDualLerp = _swapDualLerp != null
@@ -116,7 +116,7 @@ public class MusicManager : MonoBehaviourPersistentSingleton<MusicManager> {
         
         float volA = GetVolume(sourceDualA.clip);
         float volB = GetVolume(sourceDualB.clip);
-        if (_currentWorldHalf == WorldHalf.Outer) {
+        if (_currentWorldHalf == WorldHalf.Left) {
             sourceDualA.volume = Ease.InOutCubic(lerp) * volA;
             sourceDualB.volume = Ease.InOutCubic(1 - lerp) * volB;
         }

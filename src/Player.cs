@@ -1012,8 +1012,8 @@ public class Player : MonoBehaviourSingleton<Player>
 	{
 		var pos = transform.position;
 		if (pos.x < 0)
-			return WorldHalf.A;
-		return WorldHalf.B;
+			return WorldHalf.Left;
+		return WorldHalf.Right;
 	}
 
 	public bool IsAiming()

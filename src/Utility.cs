@@ -102,8 +102,4 @@ public enum WorldHalf
 {
     Left = 0,
     Right = 1,
-    A = Left,
-    B = Right,
-    Outer = Left,
-    Inner = Right,
 }

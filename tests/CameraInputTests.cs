@@ -47,7 +47,7 @@ public class CameraInputTests : GameTest
         Pushable crate = null;
         LevelKit.OnLevelLoad(Level1, new[] { "...", "...", ".E.", "..." }, extra: lv =>
         {
-            crate = Crate(LevelKit.Cell(WorldHalf.A, 1, 2));
+            crate = Crate(LevelKit.Cell(WorldHalf.Left, 1, 2));
             var h = lv.hud;
             (h.dirPrompt1, h.dirPrompt2, h.dirPrompt3, h.dirPrompt4) = (Object.Instantiate(h.interactPrompt, h.transform),
                 Object.Instantiate(h.interactPrompt, h.transform), Object.Instantiate(h.interactPrompt, h.transform), Object.Instantiate(h.interactPrompt, h.transform));
@@ -55,12 +55,12 @@ public class CameraInputTests : GameTest
         LevelKit.PlayFromTitle(Level1);
         var cam = LevelKit.Current.cam.GetCameraForPos(-1).transform;
         Assert.Equal(45f, cam.rotation.eulerAngles.y, 2);
-        Assert.Equal(LevelKit.Cell(WorldHalf.A, 1, 3), PushUp(crate)); // seen from the south-west, W pushes north
+        Assert.Equal(LevelKit.Cell(WorldHalf.Left, 1, 3), PushUp(crate)); // seen from the south-west, W pushes north
 
         InputTest.Tap("CameraRotateClockwise");
         Engine.Run(60);
         Assert.Equal(135f, cam.rotation.eulerAngles.y, 2);
-        Assert.Equal(LevelKit.Cell(WorldHalf.A, 1, 2), PushUp(crate)); // seen from the north-west, W pulls it south
+        Assert.Equal(LevelKit.Cell(WorldHalf.Left, 1, 2), PushUp(crate)); // seen from the north-west, W pulls it south
         AssertNoErrors();
     }
 

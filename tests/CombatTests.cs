@@ -72,7 +72,7 @@ public class CombatTests : GameTest
     public void HeavyShotDestroysTheTurret()
     {
         Turret turret = null;
-        LevelKit.OnLevelLoad(Level1, new[] { "E...X" }, extra: lv => turret = Turret(LevelKit.Cell(WorldHalf.A, 2, 0)));
+        LevelKit.OnLevelLoad(Level1, new[] { "E...X" }, extra: lv => turret = Turret(LevelKit.Cell(WorldHalf.Left, 2, 0)));
         LevelKit.PlayFromTitle(Level1);
 
         AimAt(turret.transform.position);
@@ -92,7 +92,7 @@ public class CombatTests : GameTest
     [Fact]
     public void TurretShotHurtsThePlayer()
     {
-        LevelKit.OnLevelLoad(Level1, new[] { "E..." }, extra: lv => Turret(LevelKit.Cell(WorldHalf.A, 3, 0)));
+        LevelKit.OnLevelLoad(Level1, new[] { "E..." }, extra: lv => Turret(LevelKit.Cell(WorldHalf.Left, 3, 0)));
         LevelKit.PlayFromTitle(Level1);
 
         var health = Player.Get().GetComponent<Damageable>();
@@ -127,7 +127,7 @@ public class CombatTests : GameTest
     {
         LevelKit.OnLevelLoad(Level1, new[] { "E..." }, extra: lv =>
         {
-            Turret(LevelKit.Cell(WorldHalf.A, 3, 0));
+            Turret(LevelKit.Cell(WorldHalf.Left, 3, 0));
             lv.ui.levelFailed = Failed(lv.ui);
         });
         LevelKit.PlayFromTitle(Level1);

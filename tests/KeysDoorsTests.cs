@@ -45,23 +45,23 @@ public class KeysDoorsTests : GameTest
         KeyDoor door = null;
         LevelKit.OnLevelLoad(Level, new[] { "E..." }, extra: lv =>
         {
-            KeyAt(LevelKit.Cell(WorldHalf.A, 1, 0));
-            door = DoorAt(LevelKit.Cell(WorldHalf.A, 3, 0));
+            KeyAt(LevelKit.Cell(WorldHalf.Left, 1, 0));
+            door = DoorAt(LevelKit.Cell(WorldHalf.Left, 3, 0));
         });
         LevelKit.PlayFromTitle(Level);
 
-        Assert.True(LevelKit.WalkTo(LevelKit.Cell(WorldHalf.A, 1, 0)));
+        Assert.True(LevelKit.WalkTo(LevelKit.Cell(WorldHalf.Left, 1, 0)));
         InputTest.Tap("Interact");
         Engine.Run(3);
         Assert.Equal(new List<KeyColor> { KeyColor.Red }, Player.Get().GetKeys());
         Assert.True(LevelKit.Current.hud.playerInfo.keySlots[0].gameObject.activeSelf);
 
-        Assert.True(LevelKit.WalkTo(LevelKit.Cell(WorldHalf.A, 2, 0)));
+        Assert.True(LevelKit.WalkTo(LevelKit.Cell(WorldHalf.Left, 2, 0)));
         InputTest.Tap("Interact");
         Engine.Run(50);
         Assert.True(door.isOpen);
         Assert.Empty(Player.Get().GetKeys());
-        Assert.True(LevelKit.WalkTo(LevelKit.Cell(WorldHalf.A, 3, 0)));
+        Assert.True(LevelKit.WalkTo(LevelKit.Cell(WorldHalf.Left, 3, 0)));
         AssertNoErrors();
     }
 
@@ -69,13 +69,13 @@ public class KeysDoorsTests : GameTest
     public void DoorWithoutKeyStaysShut()
     {
         KeyDoor door = null;
-        LevelKit.OnLevelLoad(Level, new[] { "E." }, extra: lv => door = DoorAt(LevelKit.Cell(WorldHalf.A, 1, 0)));
+        LevelKit.OnLevelLoad(Level, new[] { "E." }, extra: lv => door = DoorAt(LevelKit.Cell(WorldHalf.Left, 1, 0)));
         LevelKit.PlayFromTitle(Level);
 
         InputTest.Tap("Interact");
         Engine.Run(50);
         Assert.False(door.isOpen);
-        Assert.False(LevelKit.WalkTo(LevelKit.Cell(WorldHalf.A, 1, 0), 60));
+        Assert.False(LevelKit.WalkTo(LevelKit.Cell(WorldHalf.Left, 1, 0), 60));
         AssertNoErrors();
     }
 
@@ -84,7 +84,7 @@ public class KeysDoorsTests : GameTest
     {
         RemoteDoor door = null;
         MovableTerrainBlock block = null;
-        var doorCell = LevelKit.Cell(WorldHalf.A, 3, 0);
+        var doorCell = LevelKit.Cell(WorldHalf.Left, 3, 0);
         LevelKit.OnLevelLoad(Level, new[] { "E..." }, extra: lv =>
         {
             door = Piece<RemoteDoor>("RemoteDoor", doorCell, d =>
@@ -94,7 +94,7 @@ public class KeysDoorsTests : GameTest
                 d.lightRenderer = LevelKit.New("Light", d.transform).AddComponent<MeshRenderer>();
                 d.wiggleFeedback = LevelKit.New("Wiggle", d.transform).AddComponent<MMF_Player>();
             });
-            var cell = LevelKit.Cell(WorldHalf.A, 2, 0);
+            var cell = LevelKit.Cell(WorldHalf.Left, 2, 0);
             Piece<Switch>("Switch", cell, s =>
             {
                 s.GetComponent<Collider>().isTrigger = true;
@@ -123,7 +123,7 @@ public class KeysDoorsTests : GameTest
     public void ColliderTriggerFiresWhenThePlayerEnters()
     {
         int fired = 0;
-        LevelKit.OnLevelLoad(Level, new[] { "E.." }, extra: lv => Piece<Trigger>("Trigger", LevelKit.Cell(WorldHalf.A, 1, 0), t =>
+        LevelKit.OnLevelLoad(Level, new[] { "E.." }, extra: lv => Piece<Trigger>("Trigger", LevelKit.Cell(WorldHalf.Left, 1, 0), t =>
         {
             t.useCollider = true;
             t.gameObject.AddComponent<BoxCollider>().isTrigger = true;
@@ -131,7 +131,7 @@ public class KeysDoorsTests : GameTest
         }));
         LevelKit.PlayFromTitle(Level);
 
-        Assert.True(LevelKit.WalkTo(LevelKit.Cell(WorldHalf.A, 2, 0)));
+        Assert.True(LevelKit.WalkTo(LevelKit.Cell(WorldHalf.Left, 2, 0)));
         Assert.Equal(1, fired);
         AssertNoErrors();
     }

@@ -2,7 +2,7 @@
 // How to use (in a GameTest subclass):
 //   LevelKit.OnLevelLoad("01-First Steps", new[] { "E.S.X" }, new[] { "....." }, lv => { /* own objects */ });
 //   LevelKit.PlayFromTitle("01-First Steps");          // title -> RequestScene -> runs until LevelManager Gameplay
-//   Assert.True(LevelKit.WalkTo(LevelKit.Cell(WorldHalf.A, 2, 0)));  // walks by Move input; Hold/Stop for raw input
+//   Assert.True(LevelKit.WalkTo(LevelKit.Cell(WorldHalf.Left, 2, 0)));  // walks by Move input; Hold/Stop for raw input
 // Layout: one string per row, top row = north (highest z), column = x; "mapA" is world half A (x < 0), "mapB" half B
 // (x >= 0). Column c, row z of A is cell x = AX + c, of B x = BX + c: the two are each other's dual cells
 // (Util.GetDualCell with the default camera offset 199.5). The floor blocks are at y = 0 and the player stands in
@@ -42,7 +42,7 @@ public static class LevelKit
 
     /// <summary>The cell the player stands in (y = 1 on the floor) at column x, row z of a half's layout.</summary>
     public static Cell3 Cell(WorldHalf half, int x, int z, int y = 1) =>
-        new Vector3Int((half == WorldHalf.A ? AX : BX) + x, y, z).ToCell3();
+        new Vector3Int((half == WorldHalf.Left ? AX : BX) + x, y, z).ToCell3();
 
     public static Cell3 PlayerCell => Player.Get().transform.position.ToCell3();
 

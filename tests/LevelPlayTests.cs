@@ -16,10 +16,10 @@ public class LevelPlayTests : GameTest
         LevelKit.OnLevelLoad(Level1, new[] { "E.S.X" });
         LevelKit.PlayFromTitle(Level1);
 
-        Assert.True(LevelKit.WalkTo(LevelKit.Cell(WorldHalf.A, 2, 0)));
+        Assert.True(LevelKit.WalkTo(LevelKit.Cell(WorldHalf.Left, 2, 0)));
         InputTest.Tap("Interact");
         Engine.Run(3);
-        Assert.Equal(LevelKit.Cell(WorldHalf.A, 2, 0), LevelKit.PlayerCell);
+        Assert.Equal(LevelKit.Cell(WorldHalf.Left, 2, 0), LevelKit.PlayerCell);
         Assert.False(LevelKit.Current.shards[0]);
         var icons = LevelKit.Current.hud.playerInfo.shards.transform;
         Assert.Equal(new[] { true, false }, Enumerable.Range(0, icons.childCount).Select(i => icons.GetChild(i).GetComponent<UnityEngine.UI.Image>().color == WorldColors.GetWorldColor(0)));
@@ -44,7 +44,7 @@ public class LevelPlayTests : GameTest
 
         LevelKit.Hold(Vector3.right);
         Engine.Run(40);
-        Assert.Equal(LevelKit.Cell(WorldHalf.A, 0, 0), LevelKit.PlayerCell);
+        Assert.Equal(LevelKit.Cell(WorldHalf.Left, 0, 0), LevelKit.PlayerCell);
         Assert.Equal(LevelKit.AX + 0.8f, Player.Get().transform.position.x, 3);
         AssertNoErrors();
     }
@@ -57,7 +57,7 @@ public class LevelPlayTests : GameTest
 
         LevelKit.Hold(Vector3.right);
         Engine.Run(40);
-        Assert.Equal(LevelKit.Cell(WorldHalf.A, 1, 0, 0), LevelKit.PlayerCell);
+        Assert.Equal(LevelKit.Cell(WorldHalf.Left, 1, 0, 0), LevelKit.PlayerCell);
         Assert.Equal(0.5f, Player.Get().transform.position.y, 3);
         AssertNoErrors();
     }

@@ -28,7 +28,7 @@ public class PresentationTests : GameTest
         TerrainBlock block = null;
         LevelKit.OnLevelLoad(Level1, new[] { "E." }, extra: lv =>
         {
-            block = LevelKit.Block(LevelKit.Cell(WorldHalf.A, 1, 0), lv.root.transform);
+            block = LevelKit.Block(LevelKit.Cell(WorldHalf.Left, 1, 0), lv.root.transform);
             block.skinType = BlockSkin.Type.Lab;
         });
         LevelKit.PlayFromTitle(Level1);
@@ -48,11 +48,11 @@ public class PresentationTests : GameTest
         LevelKit.OnLevelLoad(Level1, new[] { ".._E_" }, extra: lv => Make<SceneDecorator>("SceneDecorator"));
         LevelKit.PlayFromTitle(Level1);
 
-        var block = TerrainDb.Get()[LevelKit.Cell(WorldHalf.A, 3, 0).down];
+        var block = TerrainDb.Get()[LevelKit.Cell(WorldHalf.Left, 3, 0).down];
         Assert.Equal(Dir.Flag.East | Dir.Flag.West, block.dropdowns);
         var decalDirs = Enumerable.Range(0, block.transform.childCount).Select(i => Dir.FromRotation(block.transform.GetChild(i).rotation));
         Assert.Equal(new Dir.Flag?[] { Dir.Flag.West, Dir.Flag.East }, decalDirs.OrderBy(d => d));
-        Assert.Equal(0, TerrainDb.Get()[LevelKit.Cell(WorldHalf.A, 0, 0).down].transform.childCount);
+        Assert.Equal(0, TerrainDb.Get()[LevelKit.Cell(WorldHalf.Left, 0, 0).down].transform.childCount);
         AssertNoErrors();
     }
 
@@ -96,7 +96,7 @@ public class PresentationTests : GameTest
         Assert.Equal((1f, 0f), (music.sourceDualA.volume, music.sourceDualB.volume));
 
         InputTest.Tap("Teleport");
-        Assert.True(Engine.RunUntil(() => LevelKit.PlayerCell == LevelKit.Cell(WorldHalf.B, 0, 0), 50));
+        Assert.True(Engine.RunUntil(() => LevelKit.PlayerCell == LevelKit.Cell(WorldHalf.Right, 0, 0), 50));
         Engine.Run(110);
         Assert.Equal((0f, 1f), (music.sourceDualA.volume, music.sourceDualB.volume));
         AssertNoErrors();

@@ -51,7 +51,7 @@ public class PushingTests : GameTest
         Engine.Run(30);
     }
 
-    static Cell3 A(int col, int row, int y = 1) => LevelKit.Cell(WorldHalf.A, col, row, y);
+    static Cell3 A(int col, int row, int y = 1) => LevelKit.Cell(WorldHalf.Left, col, row, y);
 
     [Fact]
     public void GrabbedBlockIsPushedACellAndThePushCounts()

@@ -28,7 +28,7 @@ public class StoryLogTests : GameTest
         {
             _tile = LevelKit.Inactive<StoryLogTile>("StoryLogTile", lv.root.transform, t =>
             {
-                t.transform.position = LevelKit.Cell(WorldHalf.A, 0, 0).center;
+                t.transform.position = LevelKit.Cell(WorldHalf.Left, 0, 0).center;
                 t.logIndex = 1;
                 t.highlightEffect = LevelKit.New("Highlight", t.transform);
                 t.mesh = t.gameObject.AddComponent<MeshRenderer>();

@@ -18,10 +18,10 @@ public class TeleportTests : GameTest
 
         InputTest.Tap("Teleport");
         Engine.Run(20);
-        Assert.Equal(LevelKit.Cell(WorldHalf.B, 0, 0), LevelKit.PlayerCell);
+        Assert.Equal(LevelKit.Cell(WorldHalf.Right, 0, 0), LevelKit.PlayerCell);
         // The residue stays where the player left.
         var residue = Object.FindObjectsOfType<Transform>().Single(t => t.name == "EffectTeleportResidue(Clone)");
-        Assert.Equal(LevelKit.Cell(WorldHalf.A, 0, 0), residue.position.ToCell3());
+        Assert.Equal(LevelKit.Cell(WorldHalf.Left, 0, 0), residue.position.ToCell3());
 
         LevelKit.Hold(Vector3.right);
         Assert.True(Engine.RunUntil(() => LevelManager.Get().state == LevelManager.State.Completed, 200), string.Join("\n", Engine.Log));
@@ -40,7 +40,7 @@ public class TeleportTests : GameTest
         Engine.Run(2);
         InputTest.Tap("Teleport");
         Engine.Run(150); // past the music's two second crossfade
-        Assert.Equal(LevelKit.Cell(WorldHalf.B, 0, 0), LevelKit.PlayerCell);
+        Assert.Equal(LevelKit.Cell(WorldHalf.Right, 0, 0), LevelKit.PlayerCell);
         var music = MusicManager.Get();
         Assert.True(music.sourceDualB.volume > music.sourceDualA.volume);
 
@@ -59,7 +59,7 @@ public class TeleportTests : GameTest
 
         InputTest.Tap("Teleport");
         Engine.Run(20);
-        Assert.Equal(LevelKit.Cell(WorldHalf.A, 0, 0), LevelKit.PlayerCell);
+        Assert.Equal(LevelKit.Cell(WorldHalf.Left, 0, 0), LevelKit.PlayerCell);
         Assert.NotNull(Player.Get().transform.Find("EffectTeleportFail(Clone)"));
         AssertNoErrors();
     }
@@ -68,14 +68,14 @@ public class TeleportTests : GameTest
     public void TelefollowerCarriesThePlayerAcross()
     {
         // The telefollower block stands on a low floor in A; its mirrored cell in B is free above a low floor.
-        LevelKit.OnLevelLoad(Level, new[] { "E_" }, new[] { "._" }, lv => Telefollower(LevelKit.Cell(WorldHalf.A, 1, 0, 0)));
+        LevelKit.OnLevelLoad(Level, new[] { "E_" }, new[] { "._" }, lv => Telefollower(LevelKit.Cell(WorldHalf.Left, 1, 0, 0)));
         LevelKit.PlayFromTitle(Level);
-        Assert.True(LevelKit.WalkTo(LevelKit.Cell(WorldHalf.A, 1, 0)));
+        Assert.True(LevelKit.WalkTo(LevelKit.Cell(WorldHalf.Left, 1, 0)));
 
         InputTest.Tap("Teleport");
         Engine.Run(20);
-        Assert.NotNull(TerrainDb.Get()[LevelKit.Cell(WorldHalf.B, 1, 0, 0)]?.GetComponent<TeleportFollower>());
-        Assert.Equal(LevelKit.Cell(WorldHalf.B, 1, 0), LevelKit.PlayerCell);
+        Assert.NotNull(TerrainDb.Get()[LevelKit.Cell(WorldHalf.Right, 1, 0, 0)]?.GetComponent<TeleportFollower>());
+        Assert.Equal(LevelKit.Cell(WorldHalf.Right, 1, 0), LevelKit.PlayerCell);
         AssertNoErrors();
     }
 
@@ -89,7 +89,7 @@ public class TeleportTests : GameTest
         InputTest.Tap("Probe");
         Engine.Run(3);
         var probes = Object.FindObjectsOfType<Probe>().OrderBy(p => p.transform.position.x).ToArray();
-        Assert.Equal(new[] { LevelKit.Cell(WorldHalf.A, 0, 0), LevelKit.Cell(WorldHalf.B, 0, 0) }, probes.Select(p => p.transform.position.ToCell3()));
+        Assert.Equal(new[] { LevelKit.Cell(WorldHalf.Left, 0, 0), LevelKit.Cell(WorldHalf.Right, 0, 0) }, probes.Select(p => p.transform.position.ToCell3()));
         Assert.Equal(new[] { false, true }, probes.Select(p => p.playerShadow.activeSelf));
         Engine.Run(500); // the particles' duration and lifetime, 5 s each
         Assert.Empty(Object.FindObjectsOfType<Probe>());

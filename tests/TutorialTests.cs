@@ -22,11 +22,11 @@ public class TutorialTests : GameTest
             w.pulsingBorder.gameObject.AddComponent<MMF_Player>();
             var text = LevelKit.Ui<TextMeshProUGUI>("Text", w.transform);
             var fade = w.gameObject.AddComponent<MMF_Player>();
-            fade.Events.OnPlay.AddListener(() => fades.Add((half == WorldHalf.A ? "A" : "B") + ":" + (fade.Direction == MMFeedbacks.Directions.TopToBottom ? text.text : "-")));
+            fade.Events.OnPlay.AddListener(() => fades.Add((half == WorldHalf.Left ? "A" : "B") + ":" + (fade.Direction == MMFeedbacks.Directions.TopToBottom ? text.text : "-")));
             fade.Events.OnComplete.AddListener(w.OnFadeComplete);
         });
-        hud.tutorialTextA = Widget(WorldHalf.A);
-        hud.tutorialTextB = Widget(WorldHalf.B);
+        hud.tutorialTextA = Widget(WorldHalf.Left);
+        hud.tutorialTextB = Widget(WorldHalf.Right);
     }
 
     static Key KeyAt(Cell3 cell) => LevelKit.Inactive<Key>("Key", LevelKit.Current.root.transform, k =>
@@ -61,15 +61,15 @@ public class TutorialTests : GameTest
         LevelKit.OnLevelLoad(KeysLevel, new[] { "E....." }, extra: lv =>
         {
             TutorialWidgets(lv.hud, fades);
-            KeyAt(LevelKit.Cell(WorldHalf.A, 2, 0));
-            door = DoorAt(LevelKit.Cell(WorldHalf.A, 5, 0));
+            KeyAt(LevelKit.Cell(WorldHalf.Left, 2, 0));
+            door = DoorAt(LevelKit.Cell(WorldHalf.Left, 5, 0));
             var hint = LevelKit.Inactive<VolumeMarker>("Hint", lv.root.transform, v => v.size = new Vector3Int(3, 1, 1));
-            hint.transform.position = LevelKit.Cell(WorldHalf.A, 2, 0).center;
+            hint.transform.position = LevelKit.Cell(WorldHalf.Left, 2, 0).center;
             LevelKit.Inactive<LevelTutorialKeys>("Tutorial", lv.root.transform, t => t.hintVolume = hint);
         });
         LevelKit.PlayFromTitle(KeysLevel);
 
-        Assert.True(LevelKit.WalkTo(LevelKit.Cell(WorldHalf.A, 2, 0)));
+        Assert.True(LevelKit.WalkTo(LevelKit.Cell(WorldHalf.Left, 2, 0)));
         Engine.Run(10);
         Assert.Equal(new[] { "A:This door requires a key" }, fades);
 
@@ -77,7 +77,7 @@ public class TutorialTests : GameTest
         Engine.Run(10);
         Assert.Equal(new[] { "A:This door requires a key", "A:-", "A:Use the key to unlock the door" }, fades);
 
-        Assert.True(LevelKit.WalkTo(LevelKit.Cell(WorldHalf.A, 4, 0)));
+        Assert.True(LevelKit.WalkTo(LevelKit.Cell(WorldHalf.Left, 4, 0)));
         InputTest.Tap("Interact");
         Engine.Run(10);
         Assert.True(door.isOpen);
