@@ -76,7 +76,7 @@ public static class MathUtil {
     /// The absolute dot means opposite vectors also count as equal. With inputs that are not unit
     /// length, the result also depends on their lengths.
     /// </summary>
-    public static bool ApproximatelyEquals(this Vector3 q1, Vector3 q2, float epsilon = 0.01f) {
+    public static bool ApproximatelyEquals(this Vector3 a, Vector3 b, float epsilon = 0.01f) {
         // `epsilon` is derived from `angle`:
         // ```
         // let angle = 1f - Vector3.Dot(a, b);
@@ -85,7 +85,7 @@ public static class MathUtil {
         // The commonly used `epsilon` is `0.01`. Therefore,
         // the angle is interpreted as `8.11831...` degree
         // added/subtracted by the given values from the two vectors.
-        return 1 - Mathf.Abs(Vector3.Dot(q1, q2)) < epsilon;
+        return 1 - Mathf.Abs(Vector3.Dot(a, b)) < epsilon;
     }
 
     public static Vector3 WorldToViewportPointOrtho(Vector3 worldPos, Vector3 cameraPos, Quaternion cameraRot, float orthoSize, float aspect) {
