@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Angle constants in radians; Pi_1_4 is pi/4, Pi_1_2 is pi/2, Pi_3_2 is 3pi/2 and Pi_2 is 2pi.
+/// Angle constants in radians; Pi_1_4 is pi/4, Pi_1_2 is pi/2, Pi_3_2 is 3pi/2 and TwoPi is 2pi.
 /// </summary>
 public static class MathUtil {
     public const float Root2 = 1.41421356237f;
@@ -11,8 +11,7 @@ public static class MathUtil {
     public const float Pi_1_4 = 0.7853981634f;
     public const float Pi_1_2 = 1.5707963267949f;
     public const float Pi_3_2 = 4.71238898038469f;
-    public const float Pi_2 = 6.28318530717959f;
-    public const float TwoPi = Pi_2;
+    public const float TwoPi = 6.28318530717959f;
 
     /// <summary>
     /// The range is centered on pivot and closed at both ends, so pivot 10 with range 4 accepts
@@ -77,7 +76,7 @@ public static class MathUtil {
     /// The absolute dot means opposite vectors also count as equal. With inputs that are not unit
     /// length, the result also depends on their lengths.
     /// </summary>
-    public static bool ApproximatelyEquals(this Vector3 q1, Vector3 q2, float epsilon = 0.01f) {
+    public static bool ApproximatelyEquals(this Vector3 a, Vector3 b, float epsilon = 0.01f) {
         // `epsilon` is derived from `angle`:
         // ```
         // let angle = 1f - Vector3.Dot(a, b);
@@ -86,7 +85,7 @@ public static class MathUtil {
         // The commonly used `epsilon` is `0.01`. Therefore,
         // the angle is interpreted as `8.11831...` degree
         // added/subtracted by the given values from the two vectors.
-        return 1 - Mathf.Abs(Vector3.Dot(q1, q2)) < epsilon;
+        return 1 - Mathf.Abs(Vector3.Dot(a, b)) < epsilon;
     }
 
     public static Vector3 WorldToViewportPointOrtho(Vector3 worldPos, Vector3 cameraPos, Quaternion cameraRot, float orthoSize, float aspect) {
@@ -141,11 +140,11 @@ public static class MathUtil {
     public static float NormalizeRad(float rad) {
         // C# % keeps the sign of the dividend, so the result is in (-2pi, 2pi) and one correction
         // brings it into range.
-        rad %= Pi_2;
+        rad %= TwoPi;
         if (rad < -Pi) {
-            rad += Pi_2;
+            rad += TwoPi;
         } else if (rad >= Pi) {
-            rad -= Pi_2;
+            rad -= TwoPi;
         }
         return rad;
     }
@@ -248,10 +247,10 @@ public static class MathUtil {
         leftRad = NormalizeRad(leftRad);
         rightRad = NormalizeRad(rightRad);
         if (rightRad < leftRad) {
-            rightRad += Pi_2;
+            rightRad += TwoPi;
         }
         if (angleRad < leftRad) {
-            angleRad += Pi_2;
+            angleRad += TwoPi;
         }
         return (leftRad <= angleRad && angleRad <= rightRad);
     }
@@ -264,7 +263,7 @@ public static class MathUtil {
         left = NormalizeRad(left);
         right = NormalizeRad(right);
         if (right < left) {
-            right += Pi_2;
+            right += TwoPi;
         }
         return right - left;
     }
@@ -274,10 +273,10 @@ public static class MathUtil {
         right = NormalizeRad(right);
         v = NormalizeRad(v);
         if (right < left) {
-            right += Pi_2;
+            right += TwoPi;
         }
         if (v < left) {
-            v += Pi_2;
+            v += TwoPi;
         }
         return Mathf.InverseLerp(left, right, v);
     }
@@ -286,7 +285,7 @@ public static class MathUtil {
         left = NormalizeRad(left);
         right = NormalizeRad(right);
         if (right < left) {
-            right += Pi_2;
+            right += TwoPi;
         }
         return NormalizeRad(Mathf.Lerp(left, right, t));
     }
