@@ -41,7 +41,7 @@ public static class SaveData
             // always migrated on load, and the next save writes V1.
             return w.version switch
             {
-                "SaveDataV0" => SaveDataV1.FromSaveDataV0(SaveDataV0.FromJson(s)).ToPlayerSession(), // migrate v0 -> v1
+                SaveDataV0.Version => SaveDataV1.FromSaveDataV0(SaveDataV0.FromJson(s)).ToPlayerSession(), // migrate v0 -> v1
                 SaveDataV1.Version => SaveDataV1.FromJson(s).ToPlayerSession(),
                 _ => null
             };
