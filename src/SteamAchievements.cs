@@ -141,7 +141,7 @@ public static class SteamAchievements
         // With no shards defined totalShards is 0 and float division gives NaN or infinity rather
         // than throwing; NaN fails both thresholds below. Example: 12 of 40 shards gives 0.3,
         // earning P25 but not P50.
-        float shardProgress = ((float)shardsCollected.Count) / ((float)totalShards);
+        float shardProgress = (float)shardsCollected.Count / totalShards;
         if (shardProgress >= 0.25f) { results.Add(shardsP25); }
         if (shardProgress >= 0.50f) { results.Add(shardsP50); }
         // Compares counts, which relies on FilterWorldShards having removed shard ids outside the
