@@ -159,11 +159,11 @@ public static class SteamAchievements
             results.Add(allLevelsNoHit);
         }
         // A character with no log entries makes this condition true.
-        if (logs.Entries().Values.Where(entry => entry.character == "beckett").All(entry => ps.logsReadByHandle.Contains(entry.handle)))
+        if (logs.Entries().Values.Where(entry => entry.character == StoryLogManager.BeckettHandle).All(entry => ps.logsReadByHandle.Contains(entry.handle)))
         {
             results.Add(logsBeckett);
         }
-        if (logs.Entries().Values.Where(entry => entry.character == "utrien").All(entry => ps.logsReadByHandle.Contains(entry.handle)))
+        if (logs.Entries().Values.Where(entry => entry.character == StoryLogManager.UtrienHandle).All(entry => ps.logsReadByHandle.Contains(entry.handle)))
         {
             results.Add(logsUtrien);
         }
