@@ -13,10 +13,10 @@ public class StoryLogTile : MonoBehaviour {
   private string _defaultLocationId;
 
   private void Awake() {
-    var worldString = WorldList.Get().GetSequenceString(MonoBehaviourSingleton<LevelManager>.Get().levelId);
+    var sequenceString = WorldList.Get().GetSequenceString(MonoBehaviourSingleton<LevelManager>.Get().levelId);
     // The default ID combines the level's sequence string and logIndex; a non-blank
     // locationOverride replaces it.
-    _defaultLocationId = StoryLogManager.GetLocationID(worldString, logIndex);
+    _defaultLocationId = StoryLogManager.GetLocationID(sequenceString, logIndex);
     if (StoryLogManager.Get().TryGetEntryForLocation(LocationID(), out var entry)) {
       if (GameManager.Get().playerSession.WasLogRead(entry.handle)) MarkAsRead();
     }
