@@ -47,11 +47,11 @@ public class PlayerInfo : MonoBehaviour
         var layout = shards.GetComponent<HorizontalLayoutGroup>();
         // Width of the shard row in 1920-wide reference pixels, e.g. 3 shards of size 40 with
         // spacing 8 and padding 10+10 give 120+16+20 = 156.
-        var spacing = (allShards * shards.sizeOverride) + ((allShards - 1) * layout.spacing) + layout.padding.left + layout.padding.right; 
+        var shardsWidth = (allShards * shards.sizeOverride) + ((allShards - 1) * layout.spacing) + layout.padding.left + layout.padding.right; 
         // Scales the reference width to the real screen width, e.g. 156 becomes 104 at 1280 pixels
         // wide.
-        spacing = spacing * (Screen.width / 1920f);
-        keyInfo.transform.position = shards.transform.position + new Vector3(spacing + 10f, 0f, 0f);
+        shardsWidth = shardsWidth * (Screen.width / 1920f);
+        keyInfo.transform.position = shards.transform.position + new Vector3(shardsWidth + 10f, 0f, 0f);
     }
 
     private void Update()
