@@ -294,10 +294,10 @@ public class GameManager : MonoBehaviour
     // exists for that id.
     var history = playerSession.historyByLevel[levelManager.levelId];
     var sequence = WorldList.Get().GetSequenceString(levelManager.levelId);
-    var storyTermHandlesForLevel = StoryLogManager.Get().GetLevelLogHandles(sequence);
+    var storyLogHandlesForLevel = StoryLogManager.Get().GetLevelLogHandles(sequence);
 
     // Logs read in any session that belong to this level, not just the new ones.
-    var logsEntriesFoundInLevel = playerSession.logsReadByHandle.Intersect(storyTermHandlesForLevel).Count();
+    var logsEntriesFoundInLevel = playerSession.logsReadByHandle.Intersect(storyLogHandlesForLevel).Count();
     
     // A NaN FPS means no frames were measurable since the last fade-in.
     gameAnalytics.OnLevelFinish(SceneManager.GetActiveScene().name, WorldList.Get().GetSequenceString(levelManager.levelId), SceneDurationSinceFadeInComplete(), _sceneLoadFinishTime - _sceneLoadStartTime, SceneFps() ?? float.NaN, history.totalStarts, outcome, 
