@@ -71,11 +71,11 @@ public class LevelManager : MonoBehaviourSingleton<LevelManager>
         _gm = GameManager.Get();
 
         // populate current level data from WorldList
-        string levelId = SceneManager.GetActiveScene().name;
+        string sceneName = SceneManager.GetActiveScene().name;
         // If the scene is not in WorldList, Level.Default() is used, and levelId falls back to the
         // scene name.
-        this.levelInfo = WorldList.Get().GetLevelBySceneName(levelId, out var levelInfo) ? levelInfo : Level.Default();
-        this.levelId = levelInfo.id ?? levelId;
+        this.levelInfo = WorldList.Get().GetLevelBySceneName(sceneName, out var levelInfo) ? levelInfo : Level.Default();
+        this.levelId = levelInfo.id ?? sceneName;
 
         // Scenes may already contain a player. Otherwise one is spawned at PlayerEntrance, and
         // PlayerEntrance must exist or this throws.
