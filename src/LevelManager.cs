@@ -256,7 +256,7 @@ public class LevelManager : MonoBehaviourSingleton<LevelManager>
                         var wl = WorldList.Get();
                         // Indexed, not TryGetValue. FinishLevelSession(Completed) in OnExitTrigger
                         // must already have recorded this level's history.
-                        var level = _gm.playerSession.historyByLevel[levelId];
+                        var levelHistory = _gm.playerSession.historyByLevel[levelId];
                         if (wl.GetWorldForLevel(levelId, out int worldIndex)
                             && wl.EndOfArea(levelId))
                         {
@@ -276,7 +276,7 @@ public class LevelManager : MonoBehaviourSingleton<LevelManager>
                             // 1.
                             GameUI.Get().areaComplete.Activate(
                                 worldIndex + 1,
-                                level.shardsCollected.Count,
+                                levelHistory.shardsCollected.Count,
                                 wl.GetLevelShardCount(levelId),
                                 regularLevels.Count(),
                                 bonusLevelsCompleted,
@@ -290,7 +290,7 @@ public class LevelManager : MonoBehaviourSingleton<LevelManager>
                         else
                         {
                             GameUI.Get().levelComplete.Activate(
-                                level.shardsCollected.Count,
+                                levelHistory.shardsCollected.Count,
                                 wl.GetLevelShardCount(levelId)
                             );
                         }
