@@ -380,7 +380,7 @@ public class LevelManager : MonoBehaviourSingleton<LevelManager>
         {
             _gm.FinishLevelSession(_sessionData, GameManager.LevelOutcome.Quit);
         }
-        TransitionToScene("LevelSelectMenu");
+        TransitionToScene(GameManager.SceneLevelSelect);
     }
 
     public void OpenLogOverlay(string locationID)
@@ -421,7 +421,7 @@ public class LevelManager : MonoBehaviourSingleton<LevelManager>
 
     public void OnEndMenuLevelSelect()
     {
-        TransitionToScene("LevelSelectMenu");
+        TransitionToScene(GameManager.SceneLevelSelect);
     }
 
     public void OnEndMenuReplay()
@@ -559,10 +559,10 @@ public class LevelManager : MonoBehaviourSingleton<LevelManager>
         _nextSceneFadeSettings = completionFadeOutSettings;
 
         var wl = WorldList.Get();
-        var nextSceneName = "LevelSelectMenu";
+        var nextSceneName = GameManager.SceneLevelSelect;
         if (wl.IsLastLevel(levelId))
         {
-            nextSceneName = "CreditsMenu";
+            nextSceneName = GameManager.SceneCredits;
         }
         else if (wl.NextLevel(levelId, out var nextLevel))
         {

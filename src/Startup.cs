@@ -15,11 +15,11 @@ public class Startup : MonoBehaviour
         if (Telemetry.WasOptInPromptDisplayed())
         {
             GameManager.Get().FinishStartupInit();
-            GameManager.Get().RequestScene("TitleMenu");
+            GameManager.Get().RequestScene(GameManager.SceneTitleMenu);
         }
         else
         {
-            GameManager.Get().RequestScene("PrivacyMenu");
+            GameManager.Get().RequestScene(GameManager.ScenePrivacyMenu);
         }
     }
 }
