@@ -11,7 +11,7 @@ public static class JankTest
     public static void Run(System.Type klass) {
         // Turns off stack traces for plain logs during the run and restores them when the block
         // ends.
-        using (_ = new Util.LogWithStackTraceLogType(StackTraceLogType.None))
+        using (new Util.LogWithStackTraceLogType(StackTraceLogType.None))
         {
             var methods = klass.GetMethods().Where(
                     m => m.Name.StartsWith("Test") && m.IsPublic && m.IsStatic && m.GetParameters().Length == 0
