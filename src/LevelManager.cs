@@ -71,11 +71,11 @@ public class LevelManager : MonoBehaviourSingleton<LevelManager>
         _gm = GameManager.Get();
 
         // populate current level data from WorldList
-        string levelId = SceneManager.GetActiveScene().name;
+        string sceneName = SceneManager.GetActiveScene().name;
         // If the scene is not in WorldList, Level.Default() is used, and levelId falls back to the
         // scene name.
-        this.levelInfo = WorldList.Get().GetLevelBySceneName(levelId, out var levelInfo) ? levelInfo : Level.Default();
-        this.levelId = levelInfo.id ?? levelId;
+        this.levelInfo = WorldList.Get().GetLevelBySceneName(sceneName, out var levelInfo) ? levelInfo : Level.Default();
+        this.levelId = levelInfo.id ?? sceneName;
 
         // Scenes may already contain a player. Otherwise one is spawned at PlayerEntrance, and
         // PlayerEntrance must exist or this throws.
@@ -256,7 +256,7 @@ public class LevelManager : MonoBehaviourSingleton<LevelManager>
                         var wl = WorldList.Get();
                         // Indexed, not TryGetValue. FinishLevelSession(Completed) in OnExitTrigger
                         // must already have recorded this level's history.
-                        var level = _gm.playerSession.historyByLevel[levelId];
+                        var levelHistory = _gm.playerSession.historyByLevel[levelId];
                         if (wl.GetWorldForLevel(levelId, out int worldIndex)
                             && wl.EndOfArea(levelId))
                         {
@@ -276,7 +276,7 @@ public class LevelManager : MonoBehaviourSingleton<LevelManager>
                             // 1.
                             GameUI.Get().areaComplete.Activate(
                                 worldIndex + 1,
-                                level.shardsCollected.Count,
+                                levelHistory.shardsCollected.Count,
                                 wl.GetLevelShardCount(levelId),
                                 regularLevels.Count(),
                                 bonusLevelsCompleted,
@@ -290,7 +290,7 @@ public class LevelManager : MonoBehaviourSingleton<LevelManager>
                         else
                         {
                             GameUI.Get().levelComplete.Activate(
-                                level.shardsCollected.Count,
+                                levelHistory.shardsCollected.Count,
                                 wl.GetLevelShardCount(levelId)
                             );
                         }
@@ -380,7 +380,7 @@ public class LevelManager : MonoBehaviourSingleton<LevelManager>
         {
             _gm.FinishLevelSession(_sessionData, GameManager.LevelOutcome.Quit);
         }
-        TransitionToScene("LevelSelectMenu");
+        TransitionToScene(GameManager.SceneLevelSelect);
     }
 
     public void OpenLogOverlay(string locationID)
@@ -421,7 +421,7 @@ public class LevelManager : MonoBehaviourSingleton<LevelManager>
 
     public void OnEndMenuLevelSelect()
     {
-        TransitionToScene("LevelSelectMenu");
+        TransitionToScene(GameManager.SceneLevelSelect);
     }
 
     public void OnEndMenuReplay()
@@ -559,10 +559,10 @@ public class LevelManager : MonoBehaviourSingleton<LevelManager>
         _nextSceneFadeSettings = completionFadeOutSettings;
 
         var wl = WorldList.Get();
-        var nextSceneName = "LevelSelectMenu";
+        var nextSceneName = GameManager.SceneLevelSelect;
         if (wl.IsLastLevel(levelId))
         {
-            nextSceneName = "CreditsMenu";
+            nextSceneName = GameManager.SceneCredits;
         }
         else if (wl.NextLevel(levelId, out var nextLevel))
         {
