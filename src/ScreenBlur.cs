@@ -14,8 +14,7 @@ public class ScreenBlur : MonoBehaviour
     public void Awake()
     {
         // If the profile has no Blur override, blurEffect stays null and Blur or Unblur will fail.
-        globalVolume.profile.TryGet<Blur>(out var blur);
-        this.blurEffect = blur;
+        globalVolume.profile.TryGet<Blur>(out blurEffect);
     }
 
     /// <summary>
