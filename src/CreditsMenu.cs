@@ -22,7 +22,7 @@ public class CreditsMenu : MenuManager {
         get => false;
         set {
             if (value) {
-                MonoBehaviourPersistentSingleton<MusicManager>.Get().PlaySolo(creditsMusic);
+                MusicManager.Get().PlaySolo(creditsMusic);
             }
         }
     }
@@ -52,7 +52,7 @@ public class CreditsMenu : MenuManager {
                     creditsFeedback.PlayFeedbacks();
                     break;
                 case State.CreditsRolling:
-                    MonoBehaviourPersistentSingleton<MusicManager>.Get().PlaySolo(creditsMusic);
+                    MusicManager.Get().PlaySolo(creditsMusic);
                     creditsRoll.StartRolling();
                     break;
                 case State.Done:

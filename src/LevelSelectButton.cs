@@ -135,7 +135,7 @@ public class LevelSelectButton : MonoBehaviour
         // and the next click activates it.
         if (!_selected) return;
 
-        MonoBehaviourSingleton<LevelSelectMenu>.Get().OnButtonClick();
+        LevelSelectMenu.Get().OnButtonClick();
     }
 
     void OnHoverEnter(BaseEventData a)
@@ -144,14 +144,14 @@ public class LevelSelectButton : MonoBehaviour
         // not re-notify.
         if (selectable && !_selected)
         {
-            MonoBehaviourSingleton<LevelSelectMenu>.Get().OnButtonHover(_buttonIndex);
+            LevelSelectMenu.Get().OnButtonHover(_buttonIndex);
         }
     }
 
     public void OnUnlockFeedbackComplete()
     {
         // The menu completes the unlock only after the unlock feedback has finished playing.
-        MonoBehaviourSingleton<LevelSelectMenu>.Get().FinishUnlock();
+        LevelSelectMenu.Get().FinishUnlock();
     }
 
     string ObfuscateLevelName(string name)

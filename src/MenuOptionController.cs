@@ -72,7 +72,7 @@ public class MenuOptionController : MonoBehaviour {
             if (focusedOptionIndex < 0) {
                 focusedOptionIndex = options.Length - 1;
             }
-            MonoBehaviourPersistentSingleton<SfxManager>.Get().Play("sfxUIButtonSelect");
+            SfxManager.Get().Play("sfxUIButtonSelect");
         }
     }
 
