@@ -56,7 +56,7 @@ public class CreditsMenu : MenuManager {
                     creditsRoll.StartRolling();
                     break;
                 case State.Done:
-                    GameManager.Get().RequestScene("EndMenu");
+                    GameManager.Get().RequestScene(GameManager.SceneEndScreen);
                     break;
             }
         }

@@ -88,6 +88,6 @@ public class EndMenu : MonoBehaviour
     void Continue()
     {
         // Both submit and click return to the title menu.
-        GameManager.Get().RequestScene("TitleMenu");
+        GameManager.Get().RequestScene(GameManager.SceneTitleMenu);
     }
 }

@@ -35,6 +35,6 @@ public class LevelMimicDemoPrompt : MonoBehaviour
 
     public void ReturnToTitle()
     {
-        GameManager.Get().RequestScene("TitleMenu");
+        GameManager.Get().RequestScene(GameManager.SceneTitleMenu);
     }
 }

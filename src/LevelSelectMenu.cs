@@ -317,7 +317,7 @@ public class LevelSelectMenu : MonoBehaviourSingleton<LevelSelectMenu>
     public void MainMenu()
     {
         SfxManager.Get().Play("sfxUIBack");
-        _gm.RequestScene("TitleMenu");
+        _gm.RequestScene(GameManager.SceneTitleMenu);
     }
 
     public void OnButtonClick()
@@ -476,7 +476,7 @@ public class LevelSelectMenu : MonoBehaviourSingleton<LevelSelectMenu>
         Debug.Log($"Completing level {sequenceString} ({sceneName}, {level.id})");
         _gm.playerSession.DebugCompleteLevel(level.id);
         _gm.DebugSavePlayerSession();
-        _gm.RequestScene("LevelSelectMenu");
+        _gm.RequestScene(GameManager.SceneLevelSelect);
     }
 
     public void OnUIDebugKey2()
@@ -493,7 +493,7 @@ public class LevelSelectMenu : MonoBehaviourSingleton<LevelSelectMenu>
         Debug.Log($"Un-completing level {sequenceString} ({sceneName}, {level.id})");
         _gm.playerSession.DebugClearLevelHistory(level.id);
         _gm.DebugSavePlayerSession();
-        _gm.RequestScene("LevelSelectMenu");
+        _gm.RequestScene(GameManager.SceneLevelSelect);
     }
 
     public void OnUIDebugKey3()
@@ -513,7 +513,7 @@ public class LevelSelectMenu : MonoBehaviourSingleton<LevelSelectMenu>
 
         GameManager.Get().UnlockLevel(level.id);
 
-        _gm.RequestScene("LevelSelectMenu");
+        _gm.RequestScene(GameManager.SceneLevelSelect);
     }
 
     public void OnUIDebugKey4()
@@ -530,7 +530,7 @@ public class LevelSelectMenu : MonoBehaviourSingleton<LevelSelectMenu>
         Debug.Log($"Collecting shards for level {sequenceString} ({sceneName}, {level.id})");
         _gm.playerSession.DebugCollectShards(level.id);
         _gm.DebugSavePlayerSession();
-        _gm.RequestScene("LevelSelectMenu");
+        _gm.RequestScene(GameManager.SceneLevelSelect);
     }
 
     public void OnUIDebugKey9()
@@ -549,7 +549,7 @@ public class LevelSelectMenu : MonoBehaviourSingleton<LevelSelectMenu>
         }
 
         _gm.DebugSavePlayerSession();
-        _gm.RequestScene("LevelSelectMenu");
+        _gm.RequestScene(GameManager.SceneLevelSelect);
     }
 
     public void OnUIDebugKey0()
@@ -572,6 +572,6 @@ public class LevelSelectMenu : MonoBehaviourSingleton<LevelSelectMenu>
         }
 
         _gm.DebugSavePlayerSession();
-        _gm.RequestScene("LevelSelectMenu");
+        _gm.RequestScene(GameManager.SceneLevelSelect);
     }
 }

@@ -34,6 +34,6 @@ public class PrivacyMenu : MonoBehaviour
     private void NextScreen()
     {
         GameManager.Get().FinishStartupInit();
-        GameManager.Get().RequestScene("TitleMenu");
+        GameManager.Get().RequestScene(GameManager.SceneTitleMenu);
     }
 }

@@ -248,7 +248,7 @@ public class SettingsMenuWithConfirm : MonoBehaviourSingleton<SettingsMenuWithCo
     SfxManager.Get().Play("sfxUIBack");
     switch (closeBehavior) {
       case CloseBehavior.TitleMenu:
-        _gm.RequestScene("TitleMenu");
+        _gm.RequestScene(GameManager.SceneTitleMenu);
         break;
       case CloseBehavior.HideSelf:
         gameObject.SetActive(false);

@@ -41,6 +41,6 @@ public class TitleCreditsMenu : MenuManager {
     }
 
     private void Exit() {
-        GameManager.Get().RequestScene("TitleMenu");
+        GameManager.Get().RequestScene(GameManager.SceneTitleMenu);
     }
 }

@@ -24,18 +24,18 @@ public class TitleMenu : MonoBehaviour
         }
         else
         {
-            GameManager.Get().RequestScene("LevelSelectMenu");
+            GameManager.Get().RequestScene(GameManager.SceneLevelSelect);
         }
     }
 
     public void ShowSettings()
     {
-        GameManager.Get().RequestScene("SettingsMenu");
+        GameManager.Get().RequestScene(GameManager.SceneSettingsMenu);
     }
 
     public void OnCreditsClick()
     {
-        GameManager.Get().RequestScene("TitleCreditsMenu");
+        GameManager.Get().RequestScene(GameManager.SceneTitleCredits);
     }
 
     public void QuitGame()
