@@ -176,7 +176,7 @@ public class Swarmer : MonoBehaviour
         // Other moving enemies are left out of the mask so they do not block this swarmer's line
         // of sight.
         int layerMask = Util.shootableMask & ~LayerMask.GetMask("MovingEnemy");
-        return Util.HasFlatLineOfSight(Util.ToGroundHeight(transform.position).AddY(0.56f), player.gameObject, layerMask);
+        return Util.HasFlatLineOfSight(Util.ToGroundHeight(transform.position).AddY(Util.ShotHeightOffset), player.gameObject, layerMask);
     }
 
     /// <summary>

@@ -209,6 +209,6 @@ public class Turret: MonoBehaviour
      Vector3 ShotOrigin() {
         // Uses the same height above ground as the swarmers' sight checks, so a shot follows the
         // line that was tested.
-        return Util.ToGroundHeight(firePos.position).AddY(0.56f);
+        return Util.ToGroundHeight(firePos.position).AddY(Util.ShotHeightOffset);
     }
 }
