@@ -96,8 +96,8 @@ public class RemoteDoor : MonoBehaviour {
       case State.Closed:
         if (AnySwitchActive()) 
           _nextState = State.Opening;
-        // Only doors waiting for Active react to PartialStart, with a failed-open wiggle.
-        if (opensOnSwitchState == Switch.State.Active && AnySwitchPartialStart()) 
+        // Only doors waiting for On react to PartialStart, with a failed-open wiggle.
+        if (opensOnSwitchState == Switch.State.On && AnySwitchPartialStart()) 
           _nextState = State.OpenFailed;
         break;
       case State.Opening:

@@ -189,8 +189,7 @@ public class Switch : MonoBehaviour
         On,
         Off,
         PartialStart,
-        PartialStay,
-        Active = On,
+        PartialStay
     }
 
     private enum TriggerType
