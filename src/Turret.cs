@@ -96,7 +96,7 @@ public class Turret: MonoBehaviour
                 // it is within MinShotAngle it clears that position and swings back to its
                 // starting direction.
                 if (_lastTargetPos != null) {
-                    if (TurnTorwardsTarget((Vector3)_lastTargetPos) < MinShotAngle) {
+                    if (TurnTowardsTarget((Vector3)_lastTargetPos) < MinShotAngle) {
                         _lastTargetPos = null;
                     }
                 }
@@ -119,7 +119,7 @@ public class Turret: MonoBehaviour
                     AttackPlayer();
                 }
                 else {
-                    TurnTorwardsTarget((Vector3)_lastTargetPos);
+                    TurnTowardsTarget((Vector3)_lastTargetPos);
                     if (Time.time - _lastTargetSeenTime > aggroTimeout) {
                         _nextState = State.Idle;
                     }
@@ -152,7 +152,7 @@ public class Turret: MonoBehaviour
     /// Rotates only around the vertical axis, limited to 210 degrees per second. Returns the angle
     /// still left to turn after this frame's step.
     /// </summary>
-    float TurnTorwardsTarget(Vector3 targetPos) {
+    float TurnTowardsTarget(Vector3 targetPos) {
         var lookVec = targetPos - transform.position;
         lookVec.y = 0;
         var lookRot = Quaternion.LookRotation(lookVec, Vector3.up);
@@ -173,7 +173,7 @@ public class Turret: MonoBehaviour
 
         if (_target.state == Player.State.Destroyed) return;
 
-        if (TurnTorwardsTarget(_target.transform.position) > MinShotAngle) return;
+        if (TurnTowardsTarget(_target.transform.position) > MinShotAngle) return;
 
         if (!_shotAllowed) return;
 
