@@ -364,7 +364,7 @@ public class CameraController : MonoBehaviourSingleton<CameraController>
                         AddOrbitAnglesRad(xSign * -inputOrbit.x * azimuthSpeedRad * Time.deltaTime, ySign * inputOrbit.y * polarSpeedRad * Time.deltaTime);
                         break;
                     }
-                    case GameInput.Scheme.KeyboardMouse:
+                    case GameInput.Scheme.MouseKb:
                         // While the mouse orbit button is held, keyboard orbit is ignored; the
                         // mouse is handled in OnCameraOrbitMouseMove.
                         if (!_mouseOrbitEngage.IsPressed())

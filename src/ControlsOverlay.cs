@@ -59,7 +59,7 @@ public class ControlsOverlay : MonoBehaviour
                 gamepadTable.SetActive(true);
                 keyboardTable.SetActive(false);
                 break;
-            case GameInput.Scheme.KeyboardLeft:
+            case GameInput.Scheme.MouseKb:
                 gamepadTable.SetActive(false);
                 keyboardTable.SetActive(true);
                 break;

@@ -42,7 +42,7 @@ public class LevelTutorialCamera : MonoBehaviour
             var scheme = GameManager.Get().input.GetCurrentScheme();
             switch (scheme)
             {
-                case GameInput.Scheme.KeyboardAndMouse:
+                case GameInput.Scheme.MouseKb:
                     // The text follows orbit state: once orbiting has started, the prompt moves
                     // from how to engage it to how to use it.
                     var text = CameraController.Get().IsMouseOrbitEngaged()

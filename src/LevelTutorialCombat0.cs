@@ -53,7 +53,7 @@ public class LevelTutorialCombat0 : MonoBehaviour
             var scheme = GameManager.Get().input.GetCurrentScheme();
             switch (scheme)
             {
-                case GameInput.Scheme.KeyboardAndMouse:
+                case GameInput.Scheme.MouseKb:
                     {
                         var mousePos = Mouse.current.position.ReadValue();
                         var cc = CameraController.Get();

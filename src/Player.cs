@@ -200,7 +200,7 @@ public class Player : MonoBehaviourSingleton<Player>
 		{
 			switch (_input.GetCurrentScheme())
 			{
-				case GameInput.Scheme.Keyboard: 
+				case GameInput.Scheme.MouseKb: 
 					if (WorldDirFromScreenPos(Mouse.current.position.ReadValue(), out var mouseAimWorldDir))
 						_targetFacingDir = VecUtil.ToXZ(mouseAimWorldDir);
 					break;
@@ -548,7 +548,7 @@ public class Player : MonoBehaviourSingleton<Player>
 			return;
 		
 		Dir.Flag absDir;
-		if (GameManager.Get().input.GetCurrentScheme() == GameInput.Scheme.Keyboard)
+		if (GameManager.Get().input.GetCurrentScheme() == GameInput.Scheme.MouseKb)
 		{
 			if (!TryGetKeyboardPushDir(_directionalInput, out absDir))
 				return;

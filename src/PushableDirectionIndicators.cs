@@ -43,7 +43,7 @@ public class PushableDirectionIndicators : MonoBehaviour
 
     public void ShowKeyboardTooltips()
     {
-        if (GameManager.Get().input.GetCurrentScheme() != GameInput.Scheme.Keyboard) return;
+        if (GameManager.Get().input.GetCurrentScheme() != GameInput.Scheme.MouseKb) return;
 
         var hud = GameplayHUD.Get();
         var player = Player.TryGet(false);

@@ -440,7 +440,7 @@ public class SettingsMenuWithConfirm : MonoBehaviourSingleton<SettingsMenuWithCo
         break;
       case ItemType.CameraInvertX:
         switch (_controlScheme) {
-          case GameInput.Scheme.Mouse:
+          case GameInput.Scheme.MouseKb:
             // Index 1 is the "Inverted" label. Any other index stores false.
             _gm.playerSession.settings.mouseCameraInvertX = index == 1;
             break;
@@ -453,7 +453,7 @@ public class SettingsMenuWithConfirm : MonoBehaviourSingleton<SettingsMenuWithCo
         break;
       case ItemType.CameraInvertY:
         switch (_controlScheme) {
-          case GameInput.Scheme.Mouse:
+          case GameInput.Scheme.MouseKb:
             _gm.playerSession.settings.mouseCameraInvertY = index == 1;
             break;
           case GameInput.Scheme.Gamepad:
@@ -465,7 +465,7 @@ public class SettingsMenuWithConfirm : MonoBehaviourSingleton<SettingsMenuWithCo
         break;
       case ItemType.CameraSensitivityX:
         switch (_controlScheme) {
-          case GameInput.Scheme.Mouse:
+          case GameInput.Scheme.MouseKb:
             _gm.playerSession.settings.SetPlatformMouseSensitivityX(IndexToCameraSensitvity(index));
             break;
           case GameInput.Scheme.Gamepad:
@@ -477,7 +477,7 @@ public class SettingsMenuWithConfirm : MonoBehaviourSingleton<SettingsMenuWithCo
         break;
       case ItemType.CameraSensitivityY:
         switch (_controlScheme) {
-          case GameInput.Scheme.Mouse:
+          case GameInput.Scheme.MouseKb:
             _gm.playerSession.settings.SetPlatformMouseSensitivityY(IndexToCameraSensitvity(index));
             break;
           case GameInput.Scheme.Gamepad:
@@ -602,7 +602,7 @@ public class SettingsMenuWithConfirm : MonoBehaviourSingleton<SettingsMenuWithCo
         return Lang.T("Player health");
       case ItemType.CameraInvertX:
         switch (controlScheme) {
-          case GameInput.Scheme.Mouse:
+          case GameInput.Scheme.MouseKb:
             return Lang.T("<sprite=\"Mouse\" name=\"Mouse\"> Camera X axis");
           case GameInput.Scheme.Gamepad:
             return Lang.T("Camera X axis");
@@ -611,7 +611,7 @@ public class SettingsMenuWithConfirm : MonoBehaviourSingleton<SettingsMenuWithCo
         }
       case ItemType.CameraInvertY:
         switch (controlScheme) {
-          case GameInput.Scheme.Mouse:
+          case GameInput.Scheme.MouseKb:
             return Lang.T("<sprite=\"Mouse\" name=\"Mouse\"> Camera Y axis");
           case GameInput.Scheme.Gamepad:
             return Lang.T("Camera Y axis");
@@ -620,7 +620,7 @@ public class SettingsMenuWithConfirm : MonoBehaviourSingleton<SettingsMenuWithCo
         }
       case ItemType.CameraSensitivityX:
         switch (controlScheme) {
-          case GameInput.Scheme.Mouse:
+          case GameInput.Scheme.MouseKb:
             return Lang.T("<sprite=\"Mouse\" name=\"Mouse\"> Camera X sensitivity");
           case GameInput.Scheme.Gamepad:
             return Lang.T("Camera X sensitivity");
@@ -629,7 +629,7 @@ public class SettingsMenuWithConfirm : MonoBehaviourSingleton<SettingsMenuWithCo
         }
       case ItemType.CameraSensitivityY:
         switch (controlScheme) {
-          case GameInput.Scheme.Mouse:
+          case GameInput.Scheme.MouseKb:
             return Lang.T("<sprite=\"Mouse\" name=\"Mouse\"> Camera Y sensitivity");
           case GameInput.Scheme.Gamepad:
             return Lang.T("Camera Y sensitivity");
@@ -660,7 +660,7 @@ public class SettingsMenuWithConfirm : MonoBehaviourSingleton<SettingsMenuWithCo
         return HealthSettingToIndex(settings.playerHealth);
       case ItemType.CameraInvertX:
         switch (controlScheme) {
-          case GameInput.Scheme.Mouse:
+          case GameInput.Scheme.MouseKb:
             return settings.mouseCameraInvertX ? 1 : 0;
           case GameInput.Scheme.Gamepad:
             return settings.gamepadCameraInvertX ? 1 : 0;
@@ -669,7 +669,7 @@ public class SettingsMenuWithConfirm : MonoBehaviourSingleton<SettingsMenuWithCo
         }
       case ItemType.CameraInvertY:
         switch (controlScheme) {
-          case GameInput.Scheme.Mouse:
+          case GameInput.Scheme.MouseKb:
             return settings.mouseCameraInvertY ? 1 : 0;
           case GameInput.Scheme.Gamepad:
             return settings.gamepadCameraInvertY ? 1 : 0;
@@ -678,7 +678,7 @@ public class SettingsMenuWithConfirm : MonoBehaviourSingleton<SettingsMenuWithCo
         }
       case ItemType.CameraSensitivityX:
         switch (controlScheme) {
-          case GameInput.Scheme.Mouse:
+          case GameInput.Scheme.MouseKb:
             return CameraSensitivityToIndex(settings.GetPlatformMouseSensitivity().x);
           case GameInput.Scheme.Gamepad:
             return CameraSensitivityToIndex(settings.gamepadCameraSensitivityX);
@@ -687,7 +687,7 @@ public class SettingsMenuWithConfirm : MonoBehaviourSingleton<SettingsMenuWithCo
         }
       case ItemType.CameraSensitivityY:
         switch (controlScheme) {
-          case GameInput.Scheme.Mouse:
+          case GameInput.Scheme.MouseKb:
             return CameraSensitivityToIndex(settings.GetPlatformMouseSensitivity().y);
           case GameInput.Scheme.Gamepad:
             return CameraSensitivityToIndex(settings.gamepadCameraSensitivityY);
