@@ -20,7 +20,7 @@ public class LevelTutorialProbe : MonoBehaviour
         // Starting at -3 with a 3 s duration means the description only shows when Time.time is
         // below 0.
         var probeActivatedAt = -3.0f;
-        var showPropeDescriptionDuration = 3.0f;
+        var showProbeDescriptionDuration = 3.0f;
 
         while (true)
         {
@@ -49,7 +49,7 @@ public class LevelTutorialProbe : MonoBehaviour
             }
 
             var sinceActivated = Time.time - probeActivatedAt;
-            if (sinceActivated < showPropeDescriptionDuration)
+            if (sinceActivated < showProbeDescriptionDuration)
             {
                 _hud.RequestTutorialText($"Use probes to locate yourself on the other side", Util.GetWorldHalf(player.transform.position.x));
             }
