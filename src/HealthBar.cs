@@ -19,7 +19,7 @@ public class HealthBar : MonoBehaviour
     List<MMProgressBar> _healthBars;
     int _currentHealth;
     Damageable _playerHealth;
-    bool _pulseFirstBar;
+    bool _pulseLastBar;
 
     public static HealthBar Get()
     {
@@ -59,12 +59,12 @@ public class HealthBar : MonoBehaviour
             return;
         }
 
-        if (_pulseFirstBar)
+        if (_pulseLastBar)
         {
-            // Despite the flag's name, this bumps the last segment, one frame after the rebuild.
+            // Bumps the last segment, one frame after the rebuild.
             var lastIndex = _healthBars.Count - 1;
             _healthBars[lastIndex].Bump();
-            _pulseFirstBar = false;
+            _pulseLastBar = false;
         }
 
         // Only decreases are handled here. Healing or a raised max health needs a call to
@@ -126,6 +126,6 @@ public class HealthBar : MonoBehaviour
             _healthBars[i].transform.localPosition += new Vector3(i * 40, 0, 0);
         }
 
-        _pulseFirstBar = true;
+        _pulseLastBar = true;
     }
 }
