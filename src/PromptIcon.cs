@@ -44,9 +44,9 @@ public class PromptIcon : MonoBehaviour
         // Prompt text is rebuilt every frame so it tracks switches between keyboard and gamepad.
         buttonPrompt.text = this.actionButtonText.ToTMPString(scheme, gamepadType);
 
-        if (_target.TryGetComponent(out Interactable controlPanel))
+        if (_target.TryGetComponent(out Interactable interactable))
         {
-            buttonLabel.text = controlPanel.interactText;
+            buttonLabel.text = interactable.interactText;
         }
         else
         {
