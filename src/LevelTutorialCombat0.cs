@@ -66,7 +66,7 @@ public class LevelTutorialCombat0 : MonoBehaviour
                                 ray.direction,
                                 hits,
                                 cc.cameraDistance * 2.0f,
-                                (int)Util.shootableMask
+                                Util.shootableMask
                             ) > 0
                             && hits[0].collider.TryGetComponent<Swarmer>(out var swarmer))
                         {
