@@ -19,10 +19,8 @@ public struct InputTextData
     /// </summary>
     public string ToTMPString()
     {
-        var gm = GameManager.Get();
-        var gp = gm.input;
-        var scheme = gp.GetCurrentScheme();
-        return ToTMPString(scheme, gp.GetGamepadType());
+        var input = GameManager.Get().input;
+        return ToTMPString(input.GetCurrentScheme(), input.GetGamepadType());
     }
     
     public string ToTMPString(GameInput.Scheme scheme, GameInput.GamepadType? gpType)
