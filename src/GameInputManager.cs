@@ -199,7 +199,7 @@ public class GameInputManager : MonoBehaviour
         return parameters[0].ParameterType == typeof(TParam);
     }
 
-    // Attach a component to receive relieves from the GameInputManager.
+    // Attach a component to receive callbacks from the GameInputManager.
     // What events get sent will depend on method prototypes
     public void Subscribe(Component listener)
     {
@@ -558,7 +558,7 @@ public class GameInputManager : MonoBehaviour
     }
     
     /// <summary>
-    /// Forces the action system to stop navigation, for UI that reacts to navigation disapearing, so that it
+    /// Forces the action system to stop navigation, for UI that reacts to navigation disappearing, so that it
     /// doesn't just disappear if the player is holding down a direction.
     /// </summary>
     private IEnumerator DisableNavigationUntilZero()
