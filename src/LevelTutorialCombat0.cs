@@ -53,7 +53,7 @@ public class LevelTutorialCombat0 : MonoBehaviour
             var scheme = GameManager.Get().input.GetCurrentScheme();
             switch (scheme)
             {
-                case GameInput.Scheme.KeyboardAndMouse:
+                case GameInput.Scheme.MouseKb:
                     {
                         var mousePos = Mouse.current.position.ReadValue();
                         var cc = CameraController.Get();
@@ -66,7 +66,7 @@ public class LevelTutorialCombat0 : MonoBehaviour
                                 ray.direction,
                                 hits,
                                 cc.cameraDistance * 2.0f,
-                                (int)Util.shootableMask
+                                Util.shootableMask
                             ) > 0
                             && hits[0].collider.TryGetComponent<Swarmer>(out var swarmer))
                         {
