@@ -6,7 +6,7 @@ using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-/// <summary>J13: Steam achievements and the level-finish event when a level ends; the demo's store prompt.</summary>
+/// <summary>Steam achievements and the level-finish event when a level ends; the demo's store prompt.</summary>
 public class AchievementTests : GameTest
 {
     const string Level1 = "01-First Steps", Level1Id = "c3ec8a382c4f4165dbd45acd918ea499";

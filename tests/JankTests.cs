@@ -3,7 +3,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The first commit's own static test classes, run through JankTest.Run as the game's harness does.</summary>
+/// <summary>The game's own static test classes, run through JankTest.Run as the game's harness does.</summary>
 public class JankTests : GameTest
 {
     [Theory]

@@ -8,7 +8,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>[J3] The level select menu, opened from the title through GameManager.</summary>
+/// <summary>The level select menu, opened from the title through GameManager.</summary>
 public class LevelSelectTests : GameTest
 {
     // The LevelSelectMenu scene's objects and the row prefab it instantiates; "Heading" is a bare image prefab,

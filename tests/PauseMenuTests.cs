@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.InputSystem;
 using Xunit;
 
-/// <summary>[J10] The pause menu of a level and the menus it opens.</summary>
+/// <summary>The pause menu of a level and the menus it opens.</summary>
 public class PauseMenuTests : GameTest
 {
     const string Level1 = "01-First Steps", Level1Id = "c3ec8a382c4f4165dbd45acd918ea499";

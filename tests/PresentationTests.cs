@@ -5,7 +5,7 @@ using UnityEngine.Audio;
 using UnityEngine.InputSystem;
 using Xunit;
 
-/// <summary>J17: what dresses a level: block skins, dropdown decals, the sound mix and the music per world half.</summary>
+/// <summary>What dresses a level: block skins, dropdown decals, the sound mix and the music per world half.</summary>
 public class PresentationTests : GameTest
 {
     const string Level1 = "01-First Steps";
@@ -87,7 +87,7 @@ public class PresentationTests : GameTest
     {
         LevelKit.OnLevelLoad(Level1, new[] { "E." }, new[] { ".." });
         LevelKit.PlayFromTitle(Level1);
-        // The teleport's effects (another job's assets): blank objects.
+        // The teleport's effects: blank objects.
         var prefabs = GameManager.Get().prefabs;
         prefabs.effectTeleport = prefabs.effectTeleportResidue = new GameObject("TeleportEffect");
         var music = MusicManager.Get();

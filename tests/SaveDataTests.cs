@@ -5,7 +5,7 @@ using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J12: the save file as the game keeps, migrates and recovers it at startup.</summary>
+/// <summary>The save file as the game keeps, migrates and recovers it at startup.</summary>
 public class SaveDataTests : GameTest
 {
     string SavePath => Path.Combine(DataDir, "savedata0");

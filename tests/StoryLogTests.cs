@@ -9,7 +9,7 @@ using UnityEngine.InputSystem;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>[J11] A story log tile in a level opens its entry in the log overlay.</summary>
+/// <summary>A story log tile in a level opens its entry in the log overlay.</summary>
 public class StoryLogTests : GameTest
 {
     const string Level1 = "01-First Steps";

@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J18: the developer utilities, through their public calls.</summary>
+/// <summary>The developer utilities, through their public calls.</summary>
 public class UtilityTests : GameTest
 {
     [Fact]
