@@ -1,5 +1,5 @@
-// Placeholders for namespaces that src/GameAnalytics.cs imports but uses nothing from
-// (Unity.Services.Analytics.Platform, Unity.Services.Core.Environments): one empty type each so the
+// Stand-in for the namespaces that src/GameAnalytics.cs imports but uses nothing from
+// (Unity.Services.Analytics.Platform, Unity.Services.Core.Environments): one empty placeholder type each so the
 // usings resolve.
 namespace Unity.Services.Analytics.Platform
 {
