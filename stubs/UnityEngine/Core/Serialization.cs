@@ -83,7 +83,7 @@ namespace UnityEngine
             var map = new Dictionary<Object, Object>();
             var clone = CloneTree(srcRoot, map);
             clone.name = srcRoot.name + "(Clone)";
-            Transform ct = clone.transform, st = srcRoot.transform;
+            Transform ct = clone.transform;
             if (parent != null)
             {
                 ct.parentT = parent;
