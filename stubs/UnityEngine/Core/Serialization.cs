@@ -322,7 +322,7 @@ namespace UnityEngine
                     var typeName = (string)r["type"];
                     var type = typeName != null ? ResolveType(typeName) : objectType;
                     object target = go == null || type == null ? null
-                        : type == typeof(GameObject) || type == typeof(Object) ? go : (object)go.GetComponent(type);
+                        : type == typeof(GameObject) || type == typeof(Object) ? go : go.GetComponent(type);
                     if (target == null) Debug.LogWarning($"asset JSON: unresolved reference '{path}' ({typeName ?? objectType.Name})");
                     return target;
                 }
