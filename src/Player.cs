@@ -786,12 +786,12 @@ public class Player : MonoBehaviourSingleton<Player>
 
         // can only push if pushee will be on terrain flat surface
         var front = below.Neighbor(dir);
-        var underAfterClockwiseRot = tdb[front];
+        var frontFloor = tdb[front];
         // A missing block in front is allowed only where the player's block has a dropdown in that
         // direction, so the pushee can fall off an edge.
-        if (underAfterClockwiseRot is null && !underPlayer.HasDropdown(dir))
+        if (frontFloor is null && !underPlayer.HasDropdown(dir))
             return false;
-        if (underAfterClockwiseRot is not null && !underAfterClockwiseRot.IsFlat())
+        if (frontFloor is not null && !frontFloor.IsFlat())
             return false;
 
         // can only push if we aren't in the way
