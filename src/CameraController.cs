@@ -279,8 +279,8 @@ public class CameraController : MonoBehaviourSingleton<CameraController>
         Vector3 playerPosition = player.transform.position;
         // Player position is measured relative to its own half's centre, then the same offset is
         // applied to both halves so the two cameras stay mirrored.
-        Vector3 roomToareaB = playerPosition.x < 0 ? worldhalfACenter : worldhalfBCenter;
-        Vector3 offset = playerPosition - roomToareaB;
+        Vector3 halfCenter = playerPosition.x < 0 ? worldhalfACenter : worldhalfBCenter;
+        Vector3 offset = playerPosition - halfCenter;
 
         _cameraTargetA = (worldhalfACenter + offset).WithY(this._cameraTargetA.y);
         _cameraTargetB = (worldhalfBCenter + offset).WithY(this._cameraTargetB.y);
