@@ -475,9 +475,9 @@ public class CameraController : MonoBehaviourSingleton<CameraController>
         return new Vector2(screenPoint.x, screenPoint.y);
     }
 
-    public float WorldspaceDirToScreenspaceAngle(Vector3 dir, WorldHalf camera)
+    public float WorldspaceDirToScreenspaceAngle(Vector3 dir, WorldHalf worldHalf)
     {
-        Camera cameraObj = camera == WorldHalf.A ? _worldACamera : _worldBCamera;
+        Camera cameraObj = worldHalf == WorldHalf.A ? _worldACamera : _worldBCamera;
         // Projects the world origin and dir as points, so the result depends on where the origin
         // sits in this camera's view, not only on dir.
         Vector3 originSS = cameraObj.WorldToScreenPoint(Vector3.zero);
