@@ -8,10 +8,10 @@ public class PlayerEntrance : MonoBehaviourSingleton<PlayerEntrance>
     private void Awake()
     {
         // Verify at most one entrance is active
-        BlockMap state = BlockMap.GetForType(BlockMapType.Entrance);
-        if (state != null) {
+        BlockMap entranceMap = BlockMap.GetForType(BlockMapType.Entrance);
+        if (entranceMap != null) {
             // Inactive entrances are allowed; only ones active in the hierarchy count.
-            var activeEntrances = Util.ChildrenOf(state.gameObject).Count(obj => obj.activeInHierarchy);
+            var activeEntrances = Util.ChildrenOf(entranceMap.gameObject).Count(obj => obj.activeInHierarchy);
             if (activeEntrances > 1)
                 throw new Exception("more than one player entrance active!");
         }
