@@ -17,10 +17,10 @@ public static class Dir
     /// <summary>
     /// Unit normals tilted 45 degrees, each leaning away from the ramp's facing side.
     /// </summary>
-    private static readonly Vector3 rampNormalSouth = new(0f, 0.70710677f, 0.70710677f);
-    private static readonly Vector3 rampNormalNorth = new(0f, 0.70710677f, -0.70710677f);
-    private static readonly Vector3 rampNormalWest = new(0.70710677f, 0.70710677f, 0f);
-    private static readonly Vector3 rampNormalEast = new(-0.70710677f, 0.70710677f, 0f);
+    private static readonly Vector3 rampNormalSouth = new(0f, MathUtil.InverseRoot2, MathUtil.InverseRoot2);
+    private static readonly Vector3 rampNormalNorth = new(0f, MathUtil.InverseRoot2, -MathUtil.InverseRoot2);
+    private static readonly Vector3 rampNormalWest = new(MathUtil.InverseRoot2, MathUtil.InverseRoot2, 0f);
+    private static readonly Vector3 rampNormalEast = new(-MathUtil.InverseRoot2, MathUtil.InverseRoot2, 0f);
 
     private static readonly Quaternion RotN = Quaternion.identity;
     private static readonly Quaternion RotE = Quaternion.Euler(0, 90, 0);
