@@ -500,7 +500,7 @@ public static class GridMotion
             return (dest.Value, false);
         }
 
-        throw new Exception($"unxepected floor cell {((UnityEngine.Object)floor).name} at {floor.CellPos()}");
+        throw new Exception($"unxepected floor cell {floor.name} at {floor.CellPos()}");
     }
 
     private static float GetRampHeight(TerrainBlock ramp, Vector2 xzSub)

@@ -52,7 +52,7 @@ public struct Tile2 : IEquatable<Tile2>, IFormattable {
     
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
     public Vector2 ToVector2() {
-        return (Vector2) _pos;
+        return _pos;
     }
     
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
