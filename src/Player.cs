@@ -1023,8 +1023,7 @@ public class Player : MonoBehaviourSingleton<Player>
 
 	public Vector3 GetShotOrigin()
 	{
-		var offset = 0.56f;
-		return transform.position.WithY(_collider.bounds.min.y + offset);
+		return transform.position.WithY(_collider.bounds.min.y + Util.ShotHeightOffset);
 	}
 
 	public ShotPower GetShotPower(float timeTravel = 0.0f)
