@@ -217,8 +217,8 @@ public static class EdgeUtil {
     /// </summary>
     public static void BackfillExternalCornerCore(GameObject parent) {
         var prototype = BlockComponent.ExternalCornerCore(Dir.Flag.North | Dir.Flag.East);
-        var parentName = prototype.Name();
-        var go = parent.FindChildWithNamePrefix(parentName);
+        var protoName = prototype.Name();
+        var go = parent.FindChildWithNamePrefix(protoName);
         // Without a North|East child there is nothing to copy, so no corners are created.
         if (go == null) {
             return;
@@ -227,7 +227,7 @@ public static class EdgeUtil {
         foreach (var dir in new[] { Dir.Flag.South, Dir.Flag.East, Dir.Flag.West }) {
             var cwDir = Dir.RotateCW(dir);
             AutoTilerUtil.BackfillComponent(
-                parent, go, parentName, BlockComponent.ExternalCornerCore(dir | cwDir).Name(), Vector3.one, Dir.ToRotation(dir));
+                parent, go, protoName, BlockComponent.ExternalCornerCore(dir | cwDir).Name(), Vector3.one, Dir.ToRotation(dir));
         }
     }
     
@@ -236,14 +236,14 @@ public static class EdgeUtil {
     /// </summary>
     public static void BackfillExternalBridgeCore(GameObject parent) {
         var prototype = BlockComponent.ExternalBridgeCore(Dir.Flag.North | Dir.Flag.South);
-        var parentName = prototype.Name();
-        var go = parent.FindChildWithNamePrefix(parentName);
+        var protoName = prototype.Name();
+        var go = parent.FindChildWithNamePrefix(protoName);
         if (go == null) {
             return;
         }
 
         AutoTilerUtil.BackfillComponent(
-            parent, go, parentName, BlockComponent.ExternalBridgeCore(Dir.Flag.West | Dir.Flag.East).Name(), Vector3.one, Dir.ToRotation(Dir.Flag.East));
+            parent, go, protoName, BlockComponent.ExternalBridgeCore(Dir.Flag.West | Dir.Flag.East).Name(), Vector3.one, Dir.ToRotation(Dir.Flag.East));
     }
     
     public static void BackfillExternalPeninsulaCore(GameObject parent) {
