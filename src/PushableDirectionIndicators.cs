@@ -58,36 +58,36 @@ public class PushableDirectionIndicators : MonoBehaviour
 
         // Screen-relative keys are mapped to world directions for the current camera, so W does
         // not always mean North.
-        player.TryGetKeyboardPushDirRelative(Vector2.up, out var n);
-        player.TryGetKeyboardPushDirRelative(Vector2.down, out var s);
-        // Left and right map to A and D; the local names e and w do not mean world East and West.
-        player.TryGetKeyboardPushDirRelative(Vector2.left, out var e);
-        player.TryGetKeyboardPushDirRelative(Vector2.right, out var w);
+        player.TryGetKeyboardPushDirRelative(Vector2.up, out var up);
+        player.TryGetKeyboardPushDirRelative(Vector2.down, out var down);
+        // Left and right map to A and D.
+        player.TryGetKeyboardPushDirRelative(Vector2.left, out var left);
+        player.TryGetKeyboardPushDirRelative(Vector2.right, out var right);
 
-        if (Dir.AnyFlagEnabled(n, enabledDirs))
+        if (Dir.AnyFlagEnabled(up, enabledDirs))
         {
-            hud.dirPrompt1.SetTarget(GetIndicatorForDir(n));
+            hud.dirPrompt1.SetTarget(GetIndicatorForDir(up));
             hud.dirPrompt1.actionButtonText = new InputTextData
                 { @default = "<sprite=\"Keyboard-Filled\" name=\"W\">" };
         }
 
-        if (Dir.AnyFlagEnabled(s, enabledDirs))
+        if (Dir.AnyFlagEnabled(down, enabledDirs))
         {
-            hud.dirPrompt2.SetTarget(GetIndicatorForDir(s));
+            hud.dirPrompt2.SetTarget(GetIndicatorForDir(down));
             hud.dirPrompt2.actionButtonText = new InputTextData
                 { @default = "<sprite=\"Keyboard-Filled\" name=\"S\">" };
         }
 
-        if (Dir.AnyFlagEnabled(e, enabledDirs))
+        if (Dir.AnyFlagEnabled(left, enabledDirs))
         {
-            hud.dirPrompt3.SetTarget(GetIndicatorForDir(e));
+            hud.dirPrompt3.SetTarget(GetIndicatorForDir(left));
             hud.dirPrompt3.actionButtonText = new InputTextData
                 { @default = "<sprite=\"Keyboard-Filled\" name=\"A\">" };
         }
 
-        if (Dir.AnyFlagEnabled(w, enabledDirs))
+        if (Dir.AnyFlagEnabled(right, enabledDirs))
         {
-            hud.dirPrompt4.SetTarget(GetIndicatorForDir(w));
+            hud.dirPrompt4.SetTarget(GetIndicatorForDir(right));
             hud.dirPrompt4.actionButtonText = new InputTextData
                 { @default = "<sprite=\"Keyboard-Filled\" name=\"D\">" };
         }
