@@ -279,8 +279,8 @@ public class CameraController : MonoBehaviourSingleton<CameraController>
         Vector3 playerPosition = player.transform.position;
         // Player position is measured relative to its own half's centre, then the same offset is
         // applied to both halves so the two cameras stay mirrored.
-        Vector3 roomToareaB = playerPosition.x < 0 ? worldhalfACenter : worldhalfBCenter;
-        Vector3 offset = playerPosition - roomToareaB;
+        Vector3 halfCenter = playerPosition.x < 0 ? worldhalfACenter : worldhalfBCenter;
+        Vector3 offset = playerPosition - halfCenter;
 
         _cameraTargetA = (worldhalfACenter + offset).WithY(this._cameraTargetA.y);
         _cameraTargetB = (worldhalfBCenter + offset).WithY(this._cameraTargetB.y);
@@ -475,9 +475,9 @@ public class CameraController : MonoBehaviourSingleton<CameraController>
         return new Vector2(screenPoint.x, screenPoint.y);
     }
 
-    public float WorldspaceDirToScreenspaceAngle(Vector3 dir, WorldHalf camera)
+    public float WorldspaceDirToScreenspaceAngle(Vector3 dir, WorldHalf worldHalf)
     {
-        Camera cameraObj = camera == WorldHalf.Left ? _worldACamera : _worldBCamera;
+        Camera cameraObj = worldHalf == WorldHalf.Left ? _worldACamera : _worldBCamera;
         // Projects the world origin and dir as points, so the result depends on where the origin
         // sits in this camera's view, not only on dir.
         Vector3 originSS = cameraObj.WorldToScreenPoint(Vector3.zero);
