@@ -12,7 +12,7 @@ public class EnvironmentSetup : MonoBehaviour
     /// </summary>
     public void Awake()
     {
-        cam = MonoBehaviourSingleton<CameraController>.Get().GetCameraForPos(transform.position.x);
+        cam = CameraController.Get().GetCameraForPos(transform.position.x);
         cam.TryGetComponent(out Skybox skybox);
         if(skybox != null && skyboxMaterial != null)
         {

@@ -11,8 +11,8 @@ public class LevelComplete : MonoBehaviour
     {
         gameObject.SetActive(true);
         // The HUD is hidden so it does not draw over the blurred result screen.
-        MonoBehaviourSingleton<GameUI>.Get().GetScreenBlur().Blur();
-        MonoBehaviourSingleton<GameplayHUD>.Get().HideUI(true);
+        GameUI.Get().GetScreenBlur().Blur();
+        GameplayHUD.Get().HideUI(true);
 
         if (totalShards == 0)
         {
@@ -29,7 +29,7 @@ public class LevelComplete : MonoBehaviour
     {
         // The blur is removed before the screen is deactivated, mirroring Activate in reverse
         // order.
-        MonoBehaviourSingleton<GameUI>.Get().GetScreenBlur().Unblur();
+        GameUI.Get().GetScreenBlur().Unblur();
         gameObject.SetActive(false);
     }
 }

@@ -12,7 +12,7 @@ public class LevelFailed : MonoBehaviour
     public void Activate()
     {
         gameObject.SetActive(true);
-        MonoBehaviourSingleton<GameplayHUD>.Get().HideUI(true);
+        GameplayHUD.Get().HideUI(true);
         var settings = GameManager.Get().playerSession.settings;
         // The retry-with-health option shows only at 5 health or less. At exactly 5 the next retry
         // removes the health limit.
@@ -41,7 +41,7 @@ public class LevelFailed : MonoBehaviour
         // or skips that button.
         menu.RefreshOptions();
 
-        var blur = MonoBehaviourSingleton<GameUI>.Get().GetScreenBlur();
+        var blur = GameUI.Get().GetScreenBlur();
         // Blur strength and duration are set here each time on the shared blur, so later users of
         // the blur inherit these values.
         blur.blurAmount = 4;
@@ -51,7 +51,7 @@ public class LevelFailed : MonoBehaviour
 
     public void Deactivate()
     {
-        MonoBehaviourSingleton<GameUI>.Get().GetScreenBlur().Unblur();
+        GameUI.Get().GetScreenBlur().Unblur();
         gameObject.SetActive(false);
     }
 }

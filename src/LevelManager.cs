@@ -141,7 +141,7 @@ public class LevelManager : MonoBehaviourSingleton<LevelManager>
                 case State.PlayerEntering:
                     // Music starts when the entrance ends, with the track picked by the half the
                     // player stands on.
-                    MonoBehaviourPersistentSingleton<MusicManager>.Get()
+                    MusicManager.Get()
                         .PlayDual(musicA, musicB, Player.Get().GetWorldHalf());
                     break;
 
