@@ -55,7 +55,7 @@ public class LogOverlay : MonoBehaviour
     private void Awake()
     {
         _gm = GameManager.Get();
-        _gui = MonoBehaviourSingleton<GameUI>.Get();
+        _gui = GameUI.Get();
 
         foreach (var typer in contentTypers)
         {
@@ -127,7 +127,7 @@ public class LogOverlay : MonoBehaviour
 
     public void OnCancel()
     {
-        MonoBehaviourSingleton<LevelManager>.Get().CloseLogOverlay();
+        LevelManager.Get().CloseLogOverlay();
     }
 
     public void OnClick()
@@ -178,7 +178,7 @@ public class LogOverlay : MonoBehaviour
         // of the last paragraph just finishes it.
         if (_typingCompleted && _logDone)
         {
-            MonoBehaviourSingleton<LevelManager>.Get().CloseLogOverlay();
+            LevelManager.Get().CloseLogOverlay();
         }
         else
         {
@@ -188,7 +188,7 @@ public class LogOverlay : MonoBehaviour
 
     private void HandleCharacterPrinted(string printedCharacter)
     {
-        MonoBehaviourPersistentSingleton<SfxManager>.Get().Play("sfxLogTyping", 0f);
+        SfxManager.Get().Play("sfxLogTyping", 0f);
     }
 
     /// <summary>
@@ -198,7 +198,7 @@ public class LogOverlay : MonoBehaviour
     private void HandlePrintCompleted()
     {
         _typingCompleted = true;
-        MonoBehaviourPersistentSingleton<SfxManager>.Get().Play("sfxLogSkip", 0f);
+        SfxManager.Get().Play("sfxLogSkip", 0f);
         _paragraphIndex++;
         if (_paragraphIndex >= _pages[_pageIndex].Length)
         {

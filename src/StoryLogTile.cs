@@ -13,7 +13,7 @@ public class StoryLogTile : MonoBehaviour {
   private string _defaultLocationId;
 
   private void Awake() {
-    var sequenceString = WorldList.Get().GetSequenceString(MonoBehaviourSingleton<LevelManager>.Get().levelId);
+    var sequenceString = WorldList.Get().GetSequenceString(LevelManager.Get().levelId);
     // The default ID combines the level's sequence string and logIndex; a non-blank
     // locationOverride replaces it.
     _defaultLocationId = StoryLogManager.GetLocationID(sequenceString, logIndex);
@@ -26,7 +26,7 @@ public class StoryLogTile : MonoBehaviour {
   }
 
   public void OnInteract() {
-    MonoBehaviourSingleton<LevelManager>.Get().OpenLogOverlay(LocationID());
+    LevelManager.Get().OpenLogOverlay(LocationID());
     MarkAsRead();
   }
 
