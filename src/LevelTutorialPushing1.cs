@@ -16,7 +16,7 @@ public class LevelTutorialPushing1 : MonoBehaviour
     GameplayHUD _hud;
     void Start()
     {
-        _hud = MonoBehaviourSingleton<GameplayHUD>.Get();
+        _hud = GameplayHUD.Get();
         StartCoroutine(RunTutorial());
     }
 
@@ -29,7 +29,7 @@ public class LevelTutorialPushing1 : MonoBehaviour
             // Yield first so each check runs once per frame, and Start finishes before the first
             // query.
             yield return null;
-            var player = MonoBehaviourSingleton<Player>.TryGet();
+            var player = Player.TryGet();
             if (player == null || player.transform.position.x > 0f)
             {
                 break;
@@ -80,7 +80,7 @@ public class LevelTutorialPushing1 : MonoBehaviour
         while (true)
         {
             yield return null;
-            var player = MonoBehaviourSingleton<Player>.TryGet();
+            var player = Player.TryGet();
             if (player == null)
             {
                 break;

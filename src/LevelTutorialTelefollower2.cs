@@ -12,7 +12,7 @@ public class LevelTutorialTelefollower2 : MonoBehaviour
     WorldHalf _telefollowerOrigin;
     protected void Start()
     {
-        _hud = MonoBehaviourSingleton<GameplayHUD>.Get();
+        _hud = GameplayHUD.Get();
         // The starting half is captured once. Moving the block into the other half ends the
         // tutorial for good.
         _telefollowerOrigin = telefollower.transform.position.x.GetWorldHalf();
@@ -31,7 +31,7 @@ public class LevelTutorialTelefollower2 : MonoBehaviour
                 yield break;
             }
 
-            var player = MonoBehaviourSingleton<Player>.TryGet();
+            var player = Player.TryGet();
             if (player == null)
             {
                 _hud.ClearTutorialText();

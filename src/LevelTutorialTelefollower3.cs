@@ -12,7 +12,7 @@ public class LevelTutorialTelefollower3 : MonoBehaviour
 
     protected void Start()
     {
-        _hud = MonoBehaviourSingleton<GameplayHUD>.Get();
+        _hud = GameplayHUD.Get();
         StartCoroutine(RunTutorial());
     }
 
@@ -22,7 +22,7 @@ public class LevelTutorialTelefollower3 : MonoBehaviour
         while (true)
         {
             yield return null;
-            var player = MonoBehaviourSingleton<Player>.TryGet();
+            var player = Player.TryGet();
             if (player == null)
             {
                 _hud.ClearTutorialText();
