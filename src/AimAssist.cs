@@ -56,7 +56,7 @@ public static class AimAssist {
 		return SceneComponentList<DamageableList, Damageable>.Get().Items()
 			.Where(d => {
 				// The player is excluded so it never aims at itself.
-				if (d.gameObject == MonoBehaviourSingleton<Player>.TryGet()?.gameObject)
+				if (d.gameObject == Player.TryGet()?.gameObject)
 					return false;
 
 				var bounds = d.GetBounds();

@@ -17,7 +17,7 @@ public class AutoTiler : MonoBehaviour {
 
     private TerrainDb tdb {
         // The conditional both assigns the cache and returns the fetched value.
-        get { return _tdb ? _tdb : _tdb = MonoBehaviourSingleton<TerrainDb>.Get(); }
+        get { return _tdb ? _tdb : _tdb = TerrainDb.Get(); }
     }
 
 }

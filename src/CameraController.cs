@@ -168,7 +168,7 @@ public class CameraController : MonoBehaviourSingleton<CameraController>
     
     private void Start()
     {
-        Player player = MonoBehaviourSingleton<Player>.TryGet();
+        Player player = Player.TryGet();
         if (player != null)
         {
             // Seeds the current room so the camera does not animate from the origin room on the
@@ -224,7 +224,7 @@ public class CameraController : MonoBehaviourSingleton<CameraController>
     
     private void CheckRoomTransition()
     {
-        Player player = MonoBehaviourSingleton<Player>.TryGet();
+        Player player = Player.TryGet();
         if (player == null)
         {
             return;

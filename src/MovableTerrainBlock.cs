@@ -49,7 +49,7 @@ public class MovableTerrainBlock : MonoBehaviour
 
         // Fails if another object now occupies the target cell, leaving the block paused and off
         // the grid.
-        if (MonoBehaviourSingleton<TerrainDb>.Get().Has(_terrainBlock.CellPos()))
+        if (TerrainDb.Get().Has(_terrainBlock.CellPos()))
         {
             throw new DupeOnResume($"Cannot resume, object exists at {_terrainBlock.CellPos()}");
         }

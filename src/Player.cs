@@ -93,7 +93,7 @@ public class Player : MonoBehaviourSingleton<Player>
 		set
 		{
 			if (value)
-				MonoBehaviourPersistentSingleton<SfxManager>.Get().Play("sfxLevelEntrance");
+				SfxManager.Get().Play("sfxLevelEntrance");
 		}
 	}
 
@@ -117,7 +117,7 @@ public class Player : MonoBehaviourSingleton<Player>
 		get
 		{
 			if (_tdb == null)
-				_tdb = MonoBehaviourSingleton<TerrainDb>.Get();
+				_tdb = TerrainDb.Get();
 			return _tdb;
 		}
 	}
@@ -132,7 +132,7 @@ public class Player : MonoBehaviourSingleton<Player>
 	    _animator = playerModel.GetComponent<Animator>();
 	    _motionState.onFallStart = OnFallStart;
 	    _motionState.onFallLand = OnFallLand;
-	    _motionState.SnapToPos(transform.position, MonoBehaviourSingleton<TerrainDb>.Get(), true);
+	    _motionState.SnapToPos(transform.position, TerrainDb.Get(), true);
 	    Shader.SetGlobalFloat(PlayerXShaderProp, transform.position.x);
 	    SetHealthFromSettings();
     }
@@ -230,7 +230,7 @@ public class Player : MonoBehaviourSingleton<Player>
 			{
 				var pos = this.transform.position;
 				var pcell = pos.ToCell3();
-				var underneath = MonoBehaviourSingleton<TerrainDb>.Get()[pcell];
+				var underneath = TerrainDb.Get()[pcell];
 				if(underneath != null && underneath.shape == TerrainBlock.Shape.Ramp)
 				{
 					var dir = Dir.MustFromRotation(underneath.transform.rotation);
@@ -261,7 +261,7 @@ public class Player : MonoBehaviourSingleton<Player>
 
 	private bool IsPlayerInputEnabled()
 	{
-		return MonoBehaviourSingleton<LevelManager>.Get().state == LevelManager.State.Gameplay // not a strict requirement but seems right for now
+		return LevelManager.Get().state == LevelManager.State.Gameplay // not a strict requirement but seems right for now
 			&& state == State.Active; // player is not in entrance, exit, or destruction
 	}
 	
@@ -288,7 +288,7 @@ public class Player : MonoBehaviourSingleton<Player>
 	{
 		if (_cameraController.controlMode != CameraController.ControlMode.Normal)
 			return;
-		MonoBehaviourPersistentSingleton<SfxManager>.Get().Play("sfxRotateCamera");
+		SfxManager.Get().Play("sfxRotateCamera");
 		_cameraController.RotateCounterClockwiseStep();
 	}
 
@@ -296,7 +296,7 @@ public class Player : MonoBehaviourSingleton<Player>
 	{
 		if (_cameraController.controlMode != CameraController.ControlMode.Normal)
 			return;
-		MonoBehaviourPersistentSingleton<SfxManager>.Get().Play("sfxRotateCamera");
+		SfxManager.Get().Play("sfxRotateCamera");
 		_cameraController.RotateClockwiseStep();
 	}
 	
@@ -304,7 +304,7 @@ public class Player : MonoBehaviourSingleton<Player>
 	{
 		if (_cameraController.controlMode != CameraController.ControlMode.Normal)
 			return;
-		MonoBehaviourPersistentSingleton<SfxManager>.Get().Play("sfxRotateCamera");
+		SfxManager.Get().Play("sfxRotateCamera");
 		_cameraController.PitchUpStep();
 	}
 	
@@ -312,7 +312,7 @@ public class Player : MonoBehaviourSingleton<Player>
 	{
 		if (_cameraController.controlMode != CameraController.ControlMode.Normal)
 			return;
-		MonoBehaviourPersistentSingleton<SfxManager>.Get().Play("sfxRotateCamera");
+		SfxManager.Get().Play("sfxRotateCamera");
 		_cameraController.PitchDownStep();
 	}
 	
@@ -355,7 +355,7 @@ public class Player : MonoBehaviourSingleton<Player>
 		Instantiate(probePrefab, _cameraController.GetDualPos(pos), Quaternion.identity);
 		
 		// play probe sound
-		MonoBehaviourPersistentSingleton<SfxManager>.Get().Play("sfxProbe");
+		SfxManager.Get().Play("sfxProbe");
 	}
 	
 	public void OnBlink()
@@ -467,7 +467,7 @@ public class Player : MonoBehaviourSingleton<Player>
 
 	public void OnAnyHit()
 	{
-		MonoBehaviourSingleton<LevelManager>.Get().OnPlayerHit();
+		LevelManager.Get().OnPlayerHit();
 	}
 	
 	public void OnTakeDamage(int prevHealth, int curHealth, float invicibilityTime)
@@ -477,8 +477,8 @@ public class Player : MonoBehaviourSingleton<Player>
 		if (curHealth == 0)
 		{
 			state = State.Destroyed;
-			MonoBehaviourPersistentSingleton<SfxManager>.Get().Play("sfxDestroyedPlayer");
-			MonoBehaviourSingleton<LevelManager>.Get().OnPlayerDying();
+			SfxManager.Get().Play("sfxDestroyedPlayer");
+			LevelManager.Get().OnPlayerDying();
 			destructionFeedback.PlayFeedbacks();
 			UngrabObject();
 			aimIndicator.SetActive(false);
@@ -497,13 +497,13 @@ public class Player : MonoBehaviourSingleton<Player>
 	{
 		Instantiate(GameManager.Get().prefabs.effectTeleport, this.gameObject.transform);
 		Instantiate(GameManager.Get().prefabs.effectTeleportResidue, oldPos, Quaternion.identity);
-		MonoBehaviourPersistentSingleton<SfxManager>.Get().Play("sfxTeleportSuccess");
+		SfxManager.Get().Play("sfxTeleportSuccess");
 		Shader.SetGlobalFloat(PlayerXShaderProp, newPos.x);
 	}
 
 	private void DoTeleportFailure()
 	{
-		MonoBehaviourPersistentSingleton<SfxManager>.Get().Play("sfxTeleportFailure");
+		SfxManager.Get().Play("sfxTeleportFailure");
 		Instantiate(GameManager.Get().prefabs.effectTeleportFail, this.gameObject.transform);
 	}
 
@@ -511,12 +511,12 @@ public class Player : MonoBehaviourSingleton<Player>
 	{
         state = State.Active;
         exhaustEffect.Play();
-        MonoBehaviourSingleton<LevelManager>.Get().OnPlayerEntranceComplete();
+        LevelManager.Get().OnPlayerEntranceComplete();
 	}
 
 	public void DestructionCompleted()
 	{
-		MonoBehaviourSingleton<LevelManager>.Get().OnPlayerDied();
+		LevelManager.Get().OnPlayerDied();
         Destroy(gameObject);
 	}
 
@@ -812,8 +812,8 @@ public class Player : MonoBehaviourSingleton<Player>
 	{
 		const float PlayerCollisionThreshold = 0.21000001f;
 
-		MonoBehaviourPersistentSingleton<SfxManager>.Get().Play("sfxPushStart");
-		MonoBehaviourSingleton<LevelManager>.Get().OnPlayerBlockPush();
+		SfxManager.Get().Play("sfxPushStart");
+		LevelManager.Get().OnPlayerBlockPush();
 
 		_pushee = _grabbedObject;
 		
@@ -841,7 +841,7 @@ public class Player : MonoBehaviourSingleton<Player>
 
 		// Blockers span both the source and destination cells for the whole push, and are disabled
 		// only after the final lerp step has run.
-		MonoBehaviourSingleton<PushableHelper>.Get().EnableBlockers(pcell, pushCell);
+		PushableHelper.Get().EnableBlockers(pcell, pushCell);
 		
 		var elapsed = 0f;
 		while (true)
@@ -872,7 +872,7 @@ public class Player : MonoBehaviourSingleton<Player>
 			yield return null;
 		}
 
-		MonoBehaviourSingleton<PushableHelper>.Get().DisableBlockers();
+		PushableHelper.Get().DisableBlockers();
 		
 		// We snap to discard our height relative to the ramp
 		_motionState.SnapToPos(transform.position, tdb, snapToRamp: false, disableFalling: false);
@@ -951,12 +951,12 @@ public class Player : MonoBehaviourSingleton<Player>
         switch (shotPower)
 		{
 			case ShotPower.Light:
-				MonoBehaviourSingleton<LevelManager>.Get().OnPlayerShoot();
+				LevelManager.Get().OnPlayerShoot();
 				Bullet.Create(GameManager.Get().prefabs.bulletPlayer, GetShotOrigin(), playerModel.transform.rotation * Vector3.forward, this.gameObject);
 				break;
 			
 			case ShotPower.Heavy:
-				MonoBehaviourSingleton<LevelManager>.Get().OnPlayerShoot();
+				LevelManager.Get().OnPlayerShoot();
 				Bullet.Create(GameManager.Get().prefabs.bulletPlayerHeavy, GetShotOrigin(), playerModel.transform.rotation * Vector3.forward, this.gameObject);
 				break;
 			
@@ -1080,12 +1080,12 @@ public class Player : MonoBehaviourSingleton<Player>
 
 	private void OnFallLand()
 	{
-		MonoBehaviourPersistentSingleton<SfxManager>.Get().Play("sfxFallLandPlayer");
+		SfxManager.Get().Play("sfxFallLandPlayer");
 	}
 	
 	private void PlayFallSfx()
 	{
-		MonoBehaviourPersistentSingleton<SfxManager>.Get().Play("sfxFallStartPlayer");
+		SfxManager.Get().Play("sfxFallStartPlayer");
 	}
 
 	private void LookAtScreenSpacePos(Vector2 screenPos)
@@ -1097,7 +1097,7 @@ public class Player : MonoBehaviourSingleton<Player>
     private bool WorldDirFromScreenPos(Vector2 screenPos, out Vector3 res)
     {
 	    var worldPos = GetShotOrigin();
-	    var ray = MonoBehaviourSingleton<CameraController>.Get().GetCameraForPos(worldPos.x).ScreenPointToRay(screenPos);
+	    var ray = CameraController.Get().GetCameraForPos(worldPos.x).ScreenPointToRay(screenPos);
         var groundPlane = new Plane(Vector3.up, worldPos);
         // A ray parallel to the ground, or pointing away from it, gives no aim; the caller keeps
         // its previous facing.
@@ -1131,7 +1131,7 @@ public class Player : MonoBehaviourSingleton<Player>
 
     private IEnumerator Teleport(Vector3 destination)
 	{
-		MonoBehaviourSingleton<LevelManager>.Get().OnPlayerTeleport();
+		LevelManager.Get().OnPlayerTeleport();
 		_teleporting = true;
 		// A grab cannot carry across world halves, so it is released before the jump.
 		UngrabObject();
@@ -1140,13 +1140,13 @@ public class Player : MonoBehaviourSingleton<Player>
 
 		SceneComponentList<TeleportFollowerList, TeleportFollower>.Get().PrepareTeleport();
 
-		MonoBehaviourPersistentSingleton<MusicManager>.Get().SwapDual();
+		MusicManager.Get().SwapDual();
 
 		// The short wait lets the teleport feedback start before the player moves.
 		yield return new WaitForSeconds(0.1f);
 		
 		var oldPos = transform.position;
-		_motionState.SnapToCell(destination.ToCell3(), MonoBehaviourSingleton<TerrainDb>.Get());
+		_motionState.SnapToCell(destination.ToCell3(), TerrainDb.Get());
 		SyncMotionState();
 
 		// The cooldown is measured from the arrival, not from the key press.

@@ -203,7 +203,7 @@ public class PlayerAimIndicator : MonoBehaviour
     private void SilenceAllSfxLoops()
     {
         // TryGet lets this run during teardown when the sound manager may already be gone.
-        if (MonoBehaviourPersistentSingleton<SfxManager>.TryGet(out SfxManager soundFx))
+        if (SfxManager.TryGet(out SfxManager soundFx))
         {
             soundFx.StopLoop(_chargeShotLoopHandle);
             soundFx.StopLoop(_chargeFullLoopHandle);

@@ -18,7 +18,7 @@ public class PlayerShadowV2 : MonoBehaviour
             // Filled lazily on first use so the lookup doesn't depend on which object wakes first.
             if (_cc == null)
             {
-                _cc = MonoBehaviourSingleton<CameraController>.Get();
+                _cc = CameraController.Get();
             }
             return _cc;
         }
@@ -27,7 +27,7 @@ public class PlayerShadowV2 : MonoBehaviour
     // Update is called once per frame
     protected void Update()
     {
-        Player player = MonoBehaviourSingleton<Player>.TryGet();
+        Player player = Player.TryGet();
         if (player == null)
             return;
 

@@ -14,7 +14,7 @@ public class Pushable : MonoBehaviour {
   /// <summary>
   /// Lazily cached because the TerrainDb singleton may not be reachable when Awake runs.
   /// </summary>
-  private TerrainDb tdb => _tdb != null ? _tdb : (_tdb = MonoBehaviourSingleton<TerrainDb>.Get());
+  private TerrainDb tdb => _tdb != null ? _tdb : (_tdb = TerrainDb.Get());
 
   private List<Pushable> _stack = new List<Pushable>();
 
@@ -136,7 +136,7 @@ public class Pushable : MonoBehaviour {
       pushable.GetComponent<MovableTerrainBlock>().Resume();
     }
     var floorCell = transform.position.ToCell3().down;
-    if (!MonoBehaviourSingleton<TerrainDb>.Get().Has(floorCell)) {
+    if (!TerrainDb.Get().Has(floorCell)) {
       StartCoroutine(StartFalling());
     } else {
       foreach (var pushable in _stack) {
@@ -161,7 +161,7 @@ public class Pushable : MonoBehaviour {
   private IEnumerator StartFalling() {
     _stack = GetPushableStack();
     isGrabbed = false;
-    float distance = MonoBehaviourSingleton<TerrainDb>.Get().ElevationFromFloor(transform.position.ToCell3());
+    float distance = TerrainDb.Get().ElevationFromFloor(transform.position.ToCell3());
     var targetY = transform.position.y - distance;
     var fallSpeed = new Vector3(0, -15, 0);
     foreach (var pushable in _stack) {
@@ -212,7 +212,7 @@ public class Pushable : MonoBehaviour {
       pushable._movableTerrainBlock.Resume();
     }
 
-    MonoBehaviourPersistentSingleton<SfxManager>.Get().Play("sfxFallLandPushable");
+    SfxManager.Get().Play("sfxFallLandPushable");
   }
 
   void DrawMoveTrack() {
@@ -221,7 +221,7 @@ public class Pushable : MonoBehaviour {
       return;
     }
     var okDirs = Dir.Flag.None;
-    if (MonoBehaviourSingleton<Player>.TryGet(out player)) {
+    if (Player.TryGet(out player)) {
       okDirs = Dir.All
         .Where(dir => IsPushOk(player, this, dir))
         .Aggregate(okDirs, (accum,dir) => accum | dir);

@@ -30,7 +30,7 @@ public class PushableHelper : MonoBehaviourSingleton<PushableHelper> {
     }
     _blockersEnabled = true;
 
-    var tdb = MonoBehaviourSingleton<TerrainDb>.Get();
+    var tdb = TerrainDb.Get();
     // A blocker is placed only where the cell below is flat, so a blocker never floats over a gap.
     if (tdb.IsFlat(a.down)) {
       _blockerA.transform.position = a.center;

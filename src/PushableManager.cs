@@ -1,7 +1,7 @@
 public class PushableManager : SceneComponentList<PushableManager, Pushable> {
 
   public void Update() {
-    var hud = MonoBehaviourSingleton<GameplayHUD>.Get();
+    var hud = GameplayHUD.Get();
     hud.dirPrompt1.SetTarget(null);
     hud.dirPrompt2.SetTarget(null);
     hud.dirPrompt3.SetTarget(null);

@@ -38,7 +38,7 @@ public class TerrainBlock : MonoBehaviour {
 
     private void OnEnable() {
         if (_terrainDb == null) {
-            _terrainDb = MonoBehaviourSingleton<TerrainDb>.Get();
+            _terrainDb = TerrainDb.Get();
         }
 
         if (_terrainDb != null) {
