@@ -19,6 +19,6 @@ public class ExitDoor : MonoBehaviour
 
     public void OnTriggered()
     {
-        MonoBehaviourSingleton<LevelManager>.Get().OnExitTrigger();
+        LevelManager.Get().OnExitTrigger();
     }
 }

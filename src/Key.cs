@@ -33,10 +33,10 @@ public class Key : MonoBehaviour {
   /// Disabling the Interactable stops a second pickup of the same key before CompletePickup runs.
   /// </summary>
   public void StartPickup() {
-    MonoBehaviourSingleton<Player>.Get().PickupKey(color);
-    MonoBehaviourSingleton<LevelManager>.Get().OnPickupKey(color);
+    Player.Get().PickupKey(color);
+    LevelManager.Get().OnPickupKey(color);
     GetComponent<Interactable>().enabled = false;
-    MonoBehaviourPersistentSingleton<SfxManager>.Get().Play("sfxKeyPickup");
+    SfxManager.Get().Play("sfxKeyPickup");
   }
 
   public void CompletePickup() {

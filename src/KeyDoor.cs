@@ -32,18 +32,18 @@ public class KeyDoor : MonoBehaviour {
     // isOpen is set at the start of DoOpen, so interacting during the open delay does not spend a
     // second key.
     if (isOpen) return;
-    if (MonoBehaviourSingleton<Player>.Get().UseKey(color)) {
+    if (Player.Get().UseKey(color)) {
       StartCoroutine(DoOpen());
     } else {
       failFeedback.PlayFeedbacks();
-      MonoBehaviourPersistentSingleton<SfxManager>.Get().Play("sfxKeyDoorFail");
+      SfxManager.Get().Play("sfxKeyDoorFail");
     }
   }
 
   private IEnumerator DoOpen() {
     isOpen = true;
-    MonoBehaviourPersistentSingleton<SfxManager>.Get().Play("sfxKeyUnlock");
-    MonoBehaviourPersistentSingleton<SfxManager>.Get().Play("sfxKeyDoorOpen");
+    SfxManager.Get().Play("sfxKeyUnlock");
+    SfxManager.Get().Play("sfxKeyDoorOpen");
     openFeedback.PlayFeedbacks();
     GetComponent<Interactable>().enabled = false;
     yield return new WaitForSeconds(openDelay);

@@ -99,7 +99,7 @@ public class MagnetRay : MonoBehaviour {
 		if (_loopSfxHandle > 0)
 			StopSfx();
 
-		_loopSfxHandle = MonoBehaviourPersistentSingleton<SfxManager>.Get().PlayLoop("sfxMagnetRay");
+		_loopSfxHandle = SfxManager.Get().PlayLoop("sfxMagnetRay");
 	}
 
 	void StopSfx() {

@@ -126,8 +126,8 @@ public class RemoteDoor : MonoBehaviour {
 
   private void PlaySfx(string sfx) {
     // Sound plays only during gameplay, so doors set up at load make no noise.
-    if (MonoBehaviourSingleton<LevelManager>.Get().state == LevelManager.State.Gameplay) {
-      MonoBehaviourPersistentSingleton<SfxManager>.Get().Play(sfx);
+    if (LevelManager.Get().state == LevelManager.State.Gameplay) {
+      SfxManager.Get().Play(sfx);
     }
   }
 
@@ -146,13 +146,13 @@ public class RemoteDoor : MonoBehaviour {
 
   bool Blocked() {
     // terrain blocks have been added to the grid by now, so is it occupied by anything but us?
-    var block = MonoBehaviourSingleton<TerrainDb>.Get()[transform.position.ToCell3()];
+    var block = TerrainDb.Get()[transform.position.ToCell3()];
     if (block != null && block.gameObject != gameObject) {
       return true;
     }
     // check if player is standing in the door
     Player player;
-    if (MonoBehaviourSingleton<Player>.TryGet(out player)) {
+    if (Player.TryGet(out player)) {
       var plrPos = player.transform.position;
       var plrCell = plrPos.ToCell3();
       var doorCell = transform.position.ToCell3();

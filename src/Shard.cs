@@ -24,9 +24,9 @@ public class Shard : MonoBehaviour {
   public void StartPickup() {
     // The guid is passed to LevelManager, not stored here; the object is destroyed in
     // CompletePickup.
-    MonoBehaviourSingleton<LevelManager>.Get().OnPickupShard(guid);
+    LevelManager.Get().OnPickupShard(guid);
     GetComponent<Interactable>().enabled = false;
-    MonoBehaviourPersistentSingleton<SfxManager>.Get().Play("sfxKeyPickup");
+    SfxManager.Get().Play("sfxKeyPickup");
   }
 
   public void CompletePickup() {

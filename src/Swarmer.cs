@@ -100,7 +100,7 @@ public class Swarmer : MonoBehaviour
             case State.Init:
                 // Waits for the runtime nav mesh bake; enabling the agent before then would leave
                 // it with no mesh to sit on.
-                if (!MonoBehaviourSingleton<SwarmerNavMesh>.Get().ready) return;
+                if (!SwarmerNavMesh.Get().ready) return;
                 navAgent.enabled = true;
                 _nextState = State.Idle;
                 break;
@@ -153,7 +153,7 @@ public class Swarmer : MonoBehaviour
             return;
         }
 
-        var playerPos = MonoBehaviourSingleton<Player>.Get().transform.position;
+        var playerPos = Player.Get().transform.position;
         if (navAgent.CalculatePath(playerPos, _scratchPath)) {
             var corners = _scratchPath.corners;
             if (_scratchPath.status == NavMeshPathStatus.PathComplete && corners.Length <= MaxPathCorners && PathLength(corners) <= MaxApproachDistance) {
@@ -167,7 +167,7 @@ public class Swarmer : MonoBehaviour
 
 
     bool PlayerVisible() {
-        if (!MonoBehaviourSingleton<Player>.TryGet(out var player, false)) {
+        if (!Player.TryGet(out var player, false)) {
             return false;
         }
         if (!Util.IsInSameWorld(transform.position, player.transform.position)) {

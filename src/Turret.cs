@@ -88,7 +88,7 @@ public class Turret: MonoBehaviour
         switch(_state) {
             case State.Idle:
                 if (_target == null) {
-                    _target = MonoBehaviourSingleton<Player>.TryGet(false);
+                    _target = Player.TryGet(false);
                     if (_target == null) break;
                 }
                 
