@@ -16,7 +16,7 @@ public class CameraLighting : MonoBehaviour
     {
         // Registers itself on Awake, before the lighting lookup, so the manager knows of every
         // camera even if no lighting is found.
-        MonoBehaviourSingleton<CameraLightingManager>.Get().AddCamera(this);
+        CameraLightingManager.Get().AddCamera(this);
         
         // Get lighting manager spawning in this camera
         LightingFeedbackManager[] candidateLightings = FindObjectsOfType<LightingFeedbackManager>();
@@ -89,7 +89,7 @@ public class CameraLighting : MonoBehaviour
 
     private bool GetIsActiveCameraStatus()
     {
-        Player player = MonoBehaviourSingleton<Player>.TryGet();
+        Player player = Player.TryGet();
         // Same-sign test on X decides the half. A null player makes every camera inactive.
         return player != null && MathUtil.SameSign(player.transform.position.x, transform.position.x);
     }

@@ -14,7 +14,7 @@ public class SceneDecorator : MonoBehaviourSingleton<SceneDecorator> {
     /// </summary>
     static void AddDropdownDecals() {
         var dropdownProto = GameManager.Get().prefabs.dropdownDecal;
-        foreach (var tb in MonoBehaviourSingleton<TerrainDb>.Get().Objects()) {
+        foreach (var tb in TerrainDb.Get().Objects()) {
             if (tb.dropdowns == 0) {
                 continue;
             }

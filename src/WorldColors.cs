@@ -15,7 +15,7 @@ public static class WorldColors
         {
             world = 0;
 
-            if (MonoBehaviourSingleton<LevelManager>.TryGet(out var lmgr))
+            if (LevelManager.TryGet(out var lmgr))
             {
                 world = WorldList.Get().GetWorldForLevel(lmgr.levelId) ?? 0;
             }
