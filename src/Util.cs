@@ -102,7 +102,7 @@ public static partial class Util {
     // 4. have a ramp below it in the other world?
     // 5. not have an interactable in it?
     public static bool IsTeleportSafeGrid(Cell3 cellPos, bool interactablesOk, bool telefollow, bool isRamp) {
-        TerrainDb db = MonoBehaviourSingleton<TerrainDb>.Get();
+        TerrainDb db = TerrainDb.Get();
 
         // A ramp at the destination is rejected unless the caller is placing something on a ramp.
         if (!isRamp && db.TraversabilityAt(cellPos) == TerrainBlock.Traversability.Ramp) {
@@ -114,7 +114,7 @@ public static partial class Util {
             return false;
         }
 
-        float worldOffset = MonoBehaviourSingleton<CameraController>.Get().worldhalfOffsetX;
+        float worldOffset = CameraController.Get().worldhalfOffsetX;
         Cell3 lowerInOtherWorld = Util.GetDualCell(cellPos, worldOffset);
         // Any terrain occupying the mirrored cell blocks the spot.
         if (db[lowerInOtherWorld]) return false;
@@ -137,7 +137,7 @@ public static partial class Util {
         }
 
         // The final requirement is flat ground under the mirrored cell.
-        return MonoBehaviourSingleton<TerrainDb>.Get().TraversabilityAt(lowerInOtherWorld.down) == TerrainBlock.Traversability.Flat;
+        return TerrainDb.Get().TraversabilityAt(lowerInOtherWorld.down) == TerrainBlock.Traversability.Flat;
     }
 
     // are the two world positions in the same world?
@@ -166,7 +166,7 @@ public static partial class Util {
 
     public static Vector3 ScreenToWorldDir(Vector3 worldPos, Vector2 screenDir) {
         // Each world half has its own camera, so the camera is picked from the x position.
-        Camera cam = MonoBehaviourSingleton<CameraController>.Get().GetCameraForPos(worldPos.x);
+        Camera cam = CameraController.Get().GetCameraForPos(worldPos.x);
         Vector3 playerScreen = cam.WorldToScreenPoint(worldPos);
         // A 30 pixel step along the screen direction gives the point to project back into the
         // world.
@@ -195,7 +195,7 @@ public static partial class Util {
     }
 
     public static Vector3 GetRelativeWorldPosition(Vector3 position) {
-        CameraController cc = MonoBehaviourSingleton<CameraController>.Get();
+        CameraController cc = CameraController.Get();
         if (position.x < 0) {
             // Moves a position into coordinates relative to its own half. The sign picks the
             // direction, and x = 0 is treated as positive.
@@ -379,7 +379,7 @@ public static partial class Util {
     // Return true if terrain cell is ok to be teleported to(non solid, nonVISIBLE movable)
     // freespace above, solid ground below.
     public static bool TerrainCanTeleport(Cell3 cell, bool telefollow, bool isRamp) {
-        TerrainDb db = MonoBehaviourSingleton<TerrainDb>.Get();
+        TerrainDb db = TerrainDb.Get();
         // Climbs one cell at a time while each cell stays safe, stopping at the first cell that is
         // empty or not movable.
         while (IsTeleportSafeGrid(cell, false, telefollow, isRamp)) {
