@@ -315,53 +315,53 @@ public class GameInputManager : MonoBehaviour
     {
         // Iterates a copy so handlers may Subscribe or Unsubscribe during dispatch without
         // breaking the loop; every dispatch method below does the same.
-        foreach (var (listener, dict) in _subscriptions.ToArray())
-            dict.onMove?.Invoke(listener, new object[]{v});
+        foreach (var (listener, callbacks) in _subscriptions.ToArray())
+            callbacks.onMove?.Invoke(listener, new object[]{v});
     }
     private void OnAimController(InputValue v)
     {
-        foreach (var (listener, dict) in _subscriptions.ToArray())
-            dict.onAimController?.Invoke(listener, new object[]{v});
+        foreach (var (listener, callbacks) in _subscriptions.ToArray())
+            callbacks.onAimController?.Invoke(listener, new object[]{v});
     }
     private void OnAimMouse(InputValue v)
     {
-        foreach (var (listener, dict) in _subscriptions.ToArray())
-            dict.onAimMouse?.Invoke(listener, new object[]{v});
+        foreach (var (listener, callbacks) in _subscriptions.ToArray())
+            callbacks.onAimMouse?.Invoke(listener, new object[]{v});
     }
     private void OnCameraRotateClockwise()
     {
-        foreach (var (listener, dict) in _subscriptions.ToArray())
-            dict.onCameraRotateClockwise?.Invoke(listener, Array.Empty<object>());
+        foreach (var (listener, callbacks) in _subscriptions.ToArray())
+            callbacks.onCameraRotateClockwise?.Invoke(listener, Array.Empty<object>());
     }
     private void OnCameraRotateCounterClockwise()
     {
-        foreach (var (listener, dict) in _subscriptions.ToArray())
-            dict.onCameraRotateCounterClockwise?.Invoke(listener, Array.Empty<object>());
+        foreach (var (listener, callbacks) in _subscriptions.ToArray())
+            callbacks.onCameraRotateCounterClockwise?.Invoke(listener, Array.Empty<object>());
     }
     private void OnCameraPitchUp()
     {
-        foreach (var (listener, dict) in _subscriptions.ToArray())
-            dict.onCameraPitchUp?.Invoke(listener, Array.Empty<object>());
+        foreach (var (listener, callbacks) in _subscriptions.ToArray())
+            callbacks.onCameraPitchUp?.Invoke(listener, Array.Empty<object>());
     }
     private void OnCameraPitchDown()
     {
-        foreach (var (listener, dict) in _subscriptions.ToArray())
-            dict.onCameraPitchDown?.Invoke(listener, Array.Empty<object>());
+        foreach (var (listener, callbacks) in _subscriptions.ToArray())
+            callbacks.onCameraPitchDown?.Invoke(listener, Array.Empty<object>());
     }
     private void OnCameraOrbitMouseMove(InputValue v)
     {
-        foreach (var (listener, dict) in _subscriptions.ToArray())
-            dict.onCameraOrbitMouseMove?.Invoke(listener, new object[]{v});
+        foreach (var (listener, callbacks) in _subscriptions.ToArray())
+            callbacks.onCameraOrbitMouseMove?.Invoke(listener, new object[]{v});
     }
     private void OnCameraOrbitStickMove(InputValue v)
     {
-        foreach (var (listener, dict) in _subscriptions.ToArray())
-            dict.onCameraOrbitStickMove?.Invoke(listener, new object[]{v});
+        foreach (var (listener, callbacks) in _subscriptions.ToArray())
+            callbacks.onCameraOrbitStickMove?.Invoke(listener, new object[]{v});
     }
     private void OnTeleport()
     {
-        foreach (var (listener, dict) in _subscriptions.ToArray())
-            dict.onTeleport?.Invoke(listener, Array.Empty<object>());
+        foreach (var (listener, callbacks) in _subscriptions.ToArray())
+            callbacks.onTeleport?.Invoke(listener, Array.Empty<object>());
     }
     
     private void OnDebugLevelSkip()
@@ -371,59 +371,59 @@ public class GameInputManager : MonoBehaviour
         if (!GameManager.Get().debug.enabled)
             return;
 
-        foreach (var (listener, dict) in _subscriptions.ToArray())
-            dict.onDebugLevelSkip?.Invoke(listener, Array.Empty<object>());
+        foreach (var (listener, callbacks) in _subscriptions.ToArray())
+            callbacks.onDebugLevelSkip?.Invoke(listener, Array.Empty<object>());
     }
     private void OnDebugWASDPushModeToggle()
     {
         if (!GameManager.Get().debug.enabled)
             return;
 
-        foreach (var (listener, dict) in _subscriptions.ToArray())
-            dict.onDebugWASDPushModeToggle?.Invoke(listener, Array.Empty<object>());
+        foreach (var (listener, callbacks) in _subscriptions.ToArray())
+            callbacks.onDebugWASDPushModeToggle?.Invoke(listener, Array.Empty<object>());
     }
     private void OnDebugScreenshot()
     {
         if (!GameManager.Get().debug.enabled)
             return;
 
-        foreach (var (listener, dict) in _subscriptions.ToArray())
-            dict.onDebugScreenshot?.Invoke(listener, Array.Empty<object>());
+        foreach (var (listener, callbacks) in _subscriptions.ToArray())
+            callbacks.onDebugScreenshot?.Invoke(listener, Array.Empty<object>());
     }
     private void OnProbe()
     {
-        foreach (var (listener, dict) in _subscriptions.ToArray())
-            dict.onProbe?.Invoke(listener, Array.Empty<object>());
+        foreach (var (listener, callbacks) in _subscriptions.ToArray())
+            callbacks.onProbe?.Invoke(listener, Array.Empty<object>());
     }
     private void OnBlink()
     {
-        foreach (var (listener, dict) in _subscriptions.ToArray())
-            dict.onBlink?.Invoke(listener, Array.Empty<object>());
+        foreach (var (listener, callbacks) in _subscriptions.ToArray())
+            callbacks.onBlink?.Invoke(listener, Array.Empty<object>());
     }
     private void OnInteract(InputValue v)
     {
-        foreach (var (listener, dict) in _subscriptions.ToArray())
-            dict.onInteract?.Invoke(listener, new object[]{v});
+        foreach (var (listener, callbacks) in _subscriptions.ToArray())
+            callbacks.onInteract?.Invoke(listener, new object[]{v});
     }
     private void OnGrab()
     {
-        foreach (var (listener, dict) in _subscriptions.ToArray())
-            dict.onGrab?.Invoke(listener, Array.Empty<object>());
+        foreach (var (listener, callbacks) in _subscriptions.ToArray())
+            callbacks.onGrab?.Invoke(listener, Array.Empty<object>());
     }
     private void OnPause()
     {
-        foreach (var (listener, dict) in _subscriptions.ToArray())
-            dict.onPause?.Invoke(listener, Array.Empty<object>());
+        foreach (var (listener, callbacks) in _subscriptions.ToArray())
+            callbacks.onPause?.Invoke(listener, Array.Empty<object>());
     }
     private void OnPrevPage()
     {
-        foreach (var (listener, dict) in _subscriptions.ToArray())
-            dict.onPrevPage?.Invoke(listener, Array.Empty<object>());
+        foreach (var (listener, callbacks) in _subscriptions.ToArray())
+            callbacks.onPrevPage?.Invoke(listener, Array.Empty<object>());
     }
     private void OnNextPage()
     {
-        foreach (var (listener, dict) in _subscriptions.ToArray())
-            dict.onNextPage?.Invoke(listener, Array.Empty<object>());
+        foreach (var (listener, callbacks) in _subscriptions.ToArray())
+            callbacks.onNextPage?.Invoke(listener, Array.Empty<object>());
     }
     #endregion
 
@@ -460,8 +460,8 @@ public class GameInputManager : MonoBehaviour
         // Unscaled time, so a held direction repeats in menus shown while the game is paused.
         if (Time.unscaledTime - _lastInputTime > _debounceTime - Mathf.Min(0.15f, 0.02f*_sequentialInputs))
         {
-            foreach (var (listener, dict) in _subscriptions.ToArray())
-                dict.onNavigate?.Invoke(listener, new object[]{v});
+            foreach (var (listener, callbacks) in _subscriptions.ToArray())
+                callbacks.onNavigate?.Invoke(listener, new object[]{v});
 
             _sequentialInputs++;
             _lastInputTime = Time.unscaledTime;
@@ -473,18 +473,18 @@ public class GameInputManager : MonoBehaviour
         if (v.Get<Vector2>().magnitude < 0.1f)
             return;
         
-        foreach (var (listener, dict) in _subscriptions.ToArray())
-            dict.onScrollWheel?.Invoke(listener, new object[]{v});
+        foreach (var (listener, callbacks) in _subscriptions.ToArray())
+            callbacks.onScrollWheel?.Invoke(listener, new object[]{v});
     }
     private void OnSubmit()
     {
-        foreach (var (listener, dict) in _subscriptions.ToArray())
-            dict.onSubmit?.Invoke(listener, Array.Empty<object>());
+        foreach (var (listener, callbacks) in _subscriptions.ToArray())
+            callbacks.onSubmit?.Invoke(listener, Array.Empty<object>());
     }
     private void OnPoint(InputValue v)
     {
-        foreach (var (listener, dict) in _subscriptions.ToArray())
-            dict.onPoint?.Invoke(listener, new object[]{v});
+        foreach (var (listener, callbacks) in _subscriptions.ToArray())
+            callbacks.onPoint?.Invoke(listener, new object[]{v});
     }
     private void OnClick()
     {
@@ -492,61 +492,61 @@ public class GameInputManager : MonoBehaviour
         if (Time.frameCount - _lastModeChangeFrame <= ClickCooldownFrames) 
             return;
         
-        foreach (var (listener, dict) in _subscriptions.ToArray())
-            dict.onClick?.Invoke(listener, Array.Empty<object>());
+        foreach (var (listener, callbacks) in _subscriptions.ToArray())
+            callbacks.onClick?.Invoke(listener, Array.Empty<object>());
     }
     private void OnCancel()
     {
-        foreach (var (listener, dict) in _subscriptions.ToArray())
-            dict.onCancel?.Invoke(listener, Array.Empty<object>());
+        foreach (var (listener, callbacks) in _subscriptions.ToArray())
+            callbacks.onCancel?.Invoke(listener, Array.Empty<object>());
     }
     private void OnUIDebugKey1()
     {
         if (!GameManager.Get().debug.enabled)
             return;
         
-        foreach (var (listener, dict) in _subscriptions.ToArray())
-            dict.onUIDebugKey1?.Invoke(listener, Array.Empty<object>());
+        foreach (var (listener, callbacks) in _subscriptions.ToArray())
+            callbacks.onUIDebugKey1?.Invoke(listener, Array.Empty<object>());
     }
     private void OnUIDebugKey2()
     {
         if (!GameManager.Get().debug.enabled)
             return;
         
-        foreach (var (listener, dict) in _subscriptions.ToArray())
-            dict.onUIDebugKey2?.Invoke(listener, Array.Empty<object>());
+        foreach (var (listener, callbacks) in _subscriptions.ToArray())
+            callbacks.onUIDebugKey2?.Invoke(listener, Array.Empty<object>());
     }
     private void OnUIDebugKey3()
     {
         if (!GameManager.Get().debug.enabled)
             return;
         
-        foreach (var (listener, dict) in _subscriptions.ToArray())
-            dict.onUIDebugKey3?.Invoke(listener, Array.Empty<object>());
+        foreach (var (listener, callbacks) in _subscriptions.ToArray())
+            callbacks.onUIDebugKey3?.Invoke(listener, Array.Empty<object>());
     }
     private void OnUIDebugKey4()
     {
         if (!GameManager.Get().debug.enabled)
             return;
         
-        foreach (var (listener, dict) in _subscriptions.ToArray())
-            dict.onUIDebugKey4?.Invoke(listener, Array.Empty<object>());
+        foreach (var (listener, callbacks) in _subscriptions.ToArray())
+            callbacks.onUIDebugKey4?.Invoke(listener, Array.Empty<object>());
     }
     private void OnUIDebugKey9()
     {
         if (!GameManager.Get().debug.enabled)
             return;
         
-        foreach (var (listener, dict) in _subscriptions.ToArray())
-            dict.onUIDebugKey9?.Invoke(listener, Array.Empty<object>());
+        foreach (var (listener, callbacks) in _subscriptions.ToArray())
+            callbacks.onUIDebugKey9?.Invoke(listener, Array.Empty<object>());
     }
     private void OnUIDebugKey0()
     {
         if (!GameManager.Get().debug.enabled)
             return;
         
-        foreach (var (listener, dict) in _subscriptions.ToArray())
-            dict.onUIDebugKey0?.Invoke(listener, Array.Empty<object>());
+        foreach (var (listener, callbacks) in _subscriptions.ToArray())
+            callbacks.onUIDebugKey0?.Invoke(listener, Array.Empty<object>());
     }
     #endregion
     
